@@ -1,0 +1,9 @@
+using System;
+namespace ShopInspection.Models
+{
+    public class LoginResponse: BaseModel
+    {
+        public bool loginValid { get; set; }
+        public String error { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using TordeRa;
+using System.Collections.ObjectModel;
+
+namespace ShopInspection.Models.InspectionModels
+{
+    public class InspectionList : BaseModel
+    {
+        public ObservableCollection<InspectionModel> Inspections = new ObservableCollection<InspectionModel>();
+    }
+}

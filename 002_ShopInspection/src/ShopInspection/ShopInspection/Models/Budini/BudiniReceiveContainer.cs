@@ -1,0 +1,9 @@
+namespace ShopInspection.Models.Budini
+{
+    public class BudiniReceiveContainer
+    {
+        
+
+        public BudiniReceive DATA { get; set; }
+    }
+}

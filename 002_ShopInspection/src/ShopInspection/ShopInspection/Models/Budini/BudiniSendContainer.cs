@@ -1,0 +1,7 @@
+namespace ShopInspection.Models.Budini
+{
+    public class BudiniSendContainer
+    {
+        public BudiniSend DATA { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ShopInspection.Enums
+{
+    public enum Company
+    {
+        Swift = 1,
+        Knight = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace ShopInspection.Enums
+{
+    public enum Stage
+    {
+        DEV = 1,
+        PROD = 2
+    }
+}

@@ -1,0 +1,11 @@
+using ShopInspection.Globals;
+
+namespace ShopInspection.CustomViews
+{
+    public class LoadingAnimationPopupPageViewModel : ViewModelBase
+    {
+        public LoadingAnimationPopupPageViewModel()
+        {
+        }
+    }
+}
