@@ -1,9 +1,7 @@
 using ShopInspection.CustomViews;
-using ShopInspection.DataBase;
 using ShopInspection.Globals;
 using ShopInspection.Models;
 using ShopInspection.Models.Units;
-using ShopInspection.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -12,7 +12,6 @@ using ShopInspection.Globals;
 using ShopInspection.Models.Budini;
 using ShopInspection.Models.Units;
 using ShopInspection.QualifyingInfo;
-using ShopInspection.UnitApproval;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static TordeRa.Utils;

@@ -62,7 +62,7 @@ namespace ShopInspection.QualifyingInfo
         async void Pull_Clicked(System.Object sender, System.EventArgs e)
         {
             bool acceptance = true;
-            if (Inspections.IsInspectionPreExisting())
+            if (Functions.Inspections.IsInspectionPreExisting())
             {
                 acceptance = await DisplayAlert("Warning", "Doing this will overwrite all changes you have made to the inspection. Do you want to continue?", "Yes", "No");
             }

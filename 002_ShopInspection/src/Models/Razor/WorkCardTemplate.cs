@@ -1,8 +1,4 @@
 using ShopInspection.Models.InspectionItems;
-using ShopInspection.Models.InspectionItems.InspectionItemTypes;
-using ShopInspection.Models.Trailers;
-using ShopInspection.Models.Trucks;
-using ShopInspection.Models.WorkCardComponents;
 
 using System;
 

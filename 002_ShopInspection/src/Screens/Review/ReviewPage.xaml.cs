@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using TordeRa;
-using ShopInspection.Controls;
 using ShopInspection.CustomViews;
 using ShopInspection.Globals;
-using ShopInspection.Models.Base;
-using ShopInspection.Models.DTOs.Inspections;
-using ShopInspection.Models.Response;
 using ShopInspection.Models.Units;
 using ShopInspection.NativeServices;
 using ShopInspection.Submission;

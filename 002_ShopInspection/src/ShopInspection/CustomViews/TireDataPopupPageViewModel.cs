@@ -1,7 +1,6 @@
 using ShopInspection.Globals.Functions;
 using ShopInspection.Globals;
 using Rg.Plugins.Popup.Extensions;
-using ShopInspection.Views;
 using ShopInspection.Models.Units;
 
 namespace ShopInspection.CustomViews

@@ -1,12 +1,6 @@
 using Newtonsoft.Json.Linq;
 using ShopInspection.Globals;
-using ShopInspection.Globals.Interfaces;
-using ShopInspection.Globals.Repositories;
-using ShopInspection.Models.Basic;
 using ShopInspection.Models.Units;
-using ShopInspection.Services;
-using ShopInspection.Services.Settings;
-using ShopInspection.Views;
 using System;
 using System.Collections.Generic;
 using System.IO;

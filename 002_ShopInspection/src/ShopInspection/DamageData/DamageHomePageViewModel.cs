@@ -2,14 +2,11 @@ using TordeRa;
 using ShopInspection.Globals;
 using ShopInspection.Models;
 using ShopInspection.Models.DamageModels;
-using ShopInspection.Views;
 using ShopInspection.Enums;
 using Xamarin.Forms;
 using System.Net.Http;
 using Newtonsoft.Json;
 using ShopInspection.Globals.Functions;
-using ShopInspection.Extensions;
-using ShopInspection.CustomAttributes;
 using System.Runtime.CompilerServices;
 using System.Collections.ObjectModel;
 

@@ -1,19 +1,12 @@
 using System;
 using System.Collections.ObjectModel;
-using ShopInspection.Data;
 using ShopInspection.Enums;
 using ShopInspection.Globals;
 using ShopInspection.Globals.Functions;
-using ShopInspection.Globals.Navigation;
-using ShopInspection.Internal;
-using ShopInspection.Inspection;
-using ShopInspection.Rest;
 using Xamarin.Essentials;
 
 using ShopInspection.Models.InspectionModels;
-using ShopInspection.Models.ComChecks;
 using ShopInspection.Models.Units;
-using ShopInspection.Models.ProvisionalData;
 
 using Xamarin.Forms;
 

@@ -5,7 +5,6 @@ using ShopInspection.Models.InspectionItems;
 using Xamarin.Forms;
 using ShopInspection.Models.Units;
 using TordeRa;
-using ShopInspection.Databases;
 using ShopInspection.Models.DamageModels;
 
 namespace ShopInspection.CustomViews

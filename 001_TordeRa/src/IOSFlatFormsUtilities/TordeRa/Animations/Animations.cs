@@ -7,7 +7,7 @@ namespace TordeRa
         public static readonly uint BUTTON_ANIMATION_LENGTH = 50;
         public static readonly uint FRAME_SHOW_HIDE_ANIMATION_DURATION_IN_MILLISECONDS = 200;
 
-        public static void AnimateViewScaleIn(View view)
+        public static void AnimateViewScaleIn(this View view)
         {
             var animation = new Animation();
             var scaleZoom = new Animation(v => view.Scale = v, 0.01, 1.1, Easing.CubicIn);

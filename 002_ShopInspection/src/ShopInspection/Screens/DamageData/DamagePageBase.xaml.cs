@@ -5,10 +5,9 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ShopInspection.CustomViews;
-using static ShopInspection.Globals.Functions;
+using ShopInspection.Globals.Functions;
 using ShopInspection.Enums;
 using ShopInspection.Models.DamageModels;
-using ShopInspection.Models.API_Models;
 using ShopInspection.Globals;
 using Xfx;
 

@@ -6,18 +6,16 @@ using Xamarin.Forms.Xaml;
 using Xfx;
 
 using ShopInspection.Globals;
-using ShopInspection.Tablets;
-using ShopInspection.Tablets.Trip;
 using System.Diagnostics;
 
 namespace ShopInspection.QualifyingInfo
 {
     public partial class QualifyingInfoPage : BaseContentPage
     {
-        public QualifyingInfoPage()
-        {
-            InitializeComponent();
-        }
+        Frame OperationFrame;
+        StackLayout MainLayout;
+        Label OperationsDataTitleLabel;
+        Label DriverInfoLabel;
 
         private void InitializeComponent()
         {

@@ -3,7 +3,6 @@ using ShopInspection.CustomViews;
 using ShopInspection.Enums;
 using ShopInspection.Gestures;
 using ShopInspection.Globals;
-using ShopInspection.Interfaces;
 using ShopInspection.Models.DamageModels;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static ShopInspection.Globals.Constants;
-using static ShopInspection.Globals.Functions;
+using ShopInspection.Globals.Functions;
 
 using Newtonsoft.Json;
 using Plugin.Media;
@@ -20,7 +20,6 @@ using Plugin.Media;
 using ShopInspection.Globals;
 using ShopInspection.Models.DamageModels;
 using ShopInspection.Models.InspectionItems;
-using ShopInspection.Pages;
 
 using TordeRa;
 

@@ -11,7 +11,7 @@ namespace ShopInspection.Globals.Functions
     {
 
         //Tries to parse the string as an int. If it fails it returns the number 0.
-        internal static int IntParseSafe(string str)
+        internal static int IntParseSafe(this string str)
         {
             return int.TryParse(str, out int result) ? result : 0;
         }

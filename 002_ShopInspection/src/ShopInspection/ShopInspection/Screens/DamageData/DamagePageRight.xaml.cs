@@ -2,13 +2,11 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
-using ShopInspection.ViewModels;
 using TordeRa;
 using ShopInspection.CustomViews;
 using ShopInspection.Enums;
 using ShopInspection.Gestures;
 using ShopInspection.Models.DamageModels;
-using ShopInspection.Extensions;
 using ShopInspection.Globals;
 using ShopInspection.DamageData;
 

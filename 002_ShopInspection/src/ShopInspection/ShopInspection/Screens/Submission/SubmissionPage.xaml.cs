@@ -14,7 +14,7 @@ namespace ShopInspection.Submission
         public SubmissionPage()
         {
             InitializeComponent();
-            Inspections.PrepInspectionModelForSubmission();
+            Functions.Inspections.PrepInspectionModelForSubmission();
         }
 
         private double progress;
@@ -62,7 +62,7 @@ namespace ShopInspection.Submission
                 return;
             }
 
-            Inspections.ResetInspectionModelAfterFailedSubmission();
+            Functions.Inspections.ResetInspectionModelAfterFailedSubmission();
 
             if (httpResponseMessage != null)
             {

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using Ellatra.Mobile.Core.Utilities;
 using ShopInspection.Globals;
 using ShopInspection.Models;
 using ShopInspection.Models.Units;

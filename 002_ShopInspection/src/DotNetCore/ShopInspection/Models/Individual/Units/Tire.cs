@@ -1,7 +1,5 @@
-using ShopInspection.AppResources;
 using ShopInspection.Globals;
 using ShopInspection.Globals.Functions;
-using ShopInspection.Services;
 
 namespace ShopInspection.Models.Units
 {

@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using ShopInspection.Globals.Functions;
-using ShopInspection.Resources;
 
 namespace ShopInspection.Models.Units.Services
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using ShopInspection.Resources;
 using System;
 
 namespace ShopInspection.Models.Units.Services

@@ -1,0 +1,8 @@
+namespace ShopInspection.Models.Razor
+{
+    //Back page of the reefer trailer work card as a data URI. The original art is missing: a blank 1x1 placeholder PNG.
+    public static class ImageStringsReefer
+    {
+        public const string REEFER_BACK = "data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR42mP4DwABAQEAHLCMmQAAAABJRU5ErkJggg==";
+    }
+}

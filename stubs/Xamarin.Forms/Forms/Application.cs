@@ -1,0 +1,88 @@
+// Stand-in for Xamarin.Forms (application): Application.Current, MainPage (parenting + appearing), modal pages, Resources, and the host's start/sleep/resume entry points.
+using System;
+using System.Collections.Generic;
+
+namespace Xamarin.Forms
+{
+    public class Application : Element
+    {
+        static Application s_current;
+        Page _mainPage;
+        ResourceDictionary _resources;
+        internal readonly List<Page> ModalPages = new List<Page>();
+
+        public Application() { Current = this; }
+
+        public static Application Current { get => s_current; set => s_current = value; }
+
+        /// <summary>Setting it makes the old root disappear (modal pages are dropped) and the new root appear.</summary>
+        public Page MainPage
+        {
+            get => _mainPage;
+            set
+            {
+                if (_mainPage == value) return;
+                OnPropertyChanging();
+                var old = _mainPage;
+                foreach (var modal in ModalPages.ToArray()) { modal.SendDisappearing(); RemoveLogicalChild(modal); }
+                ModalPages.Clear();
+                if (old != null)
+                {
+                    old.SendDisappearing();
+                    RemoveLogicalChild(old);
+                }
+                _mainPage = value;
+                if (value != null)
+                {
+                    AddLogicalChild(value);
+                    value.SendAppearing();
+                }
+                OnPropertyChanged();
+            }
+        }
+
+        public ResourceDictionary Resources
+        {
+            get => _resources ?? (_resources = new ResourceDictionary());
+            set { _resources = value; OnPropertyChanged(); }
+        }
+
+        protected virtual void OnStart() { }
+        protected virtual void OnSleep() { }
+        protected virtual void OnResume() { }
+
+        /// <summary>Host entry point: the app started (OnStart; the main page appears if it has not).</summary>
+        public void SendStart()
+        {
+            OnStart();
+            _mainPage?.SendAppearing();
+        }
+        /// <summary>Host entry point: the app goes to the background.</summary>
+        public void SendSleep() => OnSleep();
+        /// <summary>Host entry point: the app comes back.</summary>
+        public void SendResume() => OnResume();
+
+        Page TopPage => ModalPages.Count > 0 ? ModalPages[ModalPages.Count - 1] : _mainPage;
+
+        internal void PushModal(Page page)
+        {
+            if (page == null) throw new ArgumentNullException(nameof(page));
+            var covered = TopPage;
+            ModalPages.Add(page);
+            AddLogicalChild(page);
+            covered?.SendDisappearing();
+            page.SendAppearing();
+        }
+
+        internal Page PopModal()
+        {
+            if (ModalPages.Count == 0) throw new InvalidOperationException("PopModalAsync failed because modal stack is currently empty.");
+            var page = ModalPages[ModalPages.Count - 1];
+            ModalPages.RemoveAt(ModalPages.Count - 1);
+            page.SendDisappearing();
+            RemoveLogicalChild(page);
+            TopPage?.SendAppearing();
+            return page;
+        }
+    }
+}

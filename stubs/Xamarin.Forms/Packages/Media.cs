@@ -1,0 +1,90 @@
+// Stand-in for Xam.Plugin.Media (CrossMedia camera): the "camera" writes a small blank PNG under <data folder>/photos/<Directory>/ and returns it.
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Plugin.Media.Abstractions;
+
+namespace Plugin.Media
+{
+    public static class CrossMedia
+    {
+        public static IMedia Current { get; } = new MediaImplementation();
+    }
+
+    internal sealed class MediaImplementation : IMedia
+    {
+        // An 8x8 white greyscale PNG.
+        static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAAAAADhZOFXAAAADklEQVR42mP4DwUMlDEA98A/wa9cD80AAAAASUVORK5CYII=");
+
+        public Task<bool> Initialize() => Task.FromResult(true);
+        public bool IsCameraAvailable => true;
+        public bool IsTakePhotoSupported => true;
+
+        public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default)
+        {
+            token.ThrowIfCancellationRequested();
+            var dir = Path.Combine(Xamarin.Essentials.AppData.Folder, "photos", Clean(options?.Directory ?? ""));
+            Directory.CreateDirectory(dir);
+            var name = Path.GetFileNameWithoutExtension(Clean(options?.Name ?? ""));
+            if (name == "") name = "IMG_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
+            var path = Path.Combine(dir, name + ".png");
+            for (var i = 1; File.Exists(path); i++) path = Path.Combine(dir, $"{name}_{i}.png");
+            File.WriteAllBytes(path, BlankPng);
+            return Task.FromResult(new MediaFile(path, () => File.OpenRead(path)));
+        }
+
+        // The app names photos after DateTime.ToString(), which may hold '/' and ':'.
+        static string Clean(string name) =>
+            new string(name.Select(c => Path.GetInvalidFileNameChars().Contains(c) || c == ':' ? '-' : c).ToArray()).Trim();
+    }
+}
+
+namespace Plugin.Media.Abstractions
+{
+    public interface IMedia
+    {
+        Task<bool> Initialize();
+        bool IsCameraAvailable { get; }
+        bool IsTakePhotoSupported { get; }
+        Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default);
+    }
+
+    public enum PhotoSize { Small, Medium, Large, Full, Custom, MaxWidthHeight }
+
+    public class StoreMediaOptions
+    {
+        public string Directory { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class StoreCameraMediaOptions : StoreMediaOptions
+    {
+        public PhotoSize PhotoSize { get; set; } = PhotoSize.Full;
+        public int CompressionQuality { get; set; } = 100;
+    }
+
+    public sealed class MediaFile : IDisposable
+    {
+        readonly Func<Stream> streamGetter;
+        bool disposed;
+
+        public MediaFile(string path, Func<Stream> streamGetter)
+        {
+            Path = path;
+            this.streamGetter = streamGetter;
+        }
+
+        public string Path { get; }
+
+        // A fresh readable stream on each call.
+        public Stream GetStream()
+        {
+            if (disposed) throw new ObjectDisposedException(nameof(MediaFile));
+            return streamGetter();
+        }
+
+        public void Dispose() => disposed = true;
+    }
+}

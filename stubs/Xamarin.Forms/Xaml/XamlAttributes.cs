@@ -1,0 +1,41 @@
+// Stand-in for Xamarin.Forms.Xaml (attributes and errors): XamlCompilation, XamlFilePath, XamlParseException.
+using System;
+using System.Runtime.CompilerServices;
+using System.Xml;
+
+namespace Xamarin.Forms.Xaml
+{
+    [Flags]
+    public enum XamlCompilationOptions
+    {
+        Skip = 1 << 0,
+        Compile = 1 << 1,
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]
+    public sealed class XamlCompilationAttribute : Attribute
+    {
+        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) => XamlCompilationOptions = xamlCompilationOptions;
+        public XamlCompilationOptions XamlCompilationOptions { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public sealed class XamlFilePathAttribute : Attribute
+    {
+        public XamlFilePathAttribute([CallerFilePath] string filePath = "") => FilePath = filePath;
+        public string FilePath { get; }
+    }
+
+    public class XamlParseException : Exception
+    {
+        public XamlParseException(string message, IXmlLineInfo xmlInfo, Exception innerException = null)
+            : base(xmlInfo != null && xmlInfo.HasLineInfo() ? $"Position {xmlInfo.LineNumber}:{xmlInfo.LinePosition}. {message}" : message, innerException)
+        {
+            XmlInfo = xmlInfo;
+            UnformattedMessage = message;
+        }
+
+        public IXmlLineInfo XmlInfo { get; }
+        internal string UnformattedMessage { get; }
+    }
+}
