@@ -20,8 +20,6 @@ namespace Xamarin.Forms
 
         protected Element() { }
 
-        public string StyleId { get; set; }
-        public string AutomationId { get; set; }
 
         public Element Parent
         {

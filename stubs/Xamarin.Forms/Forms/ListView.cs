@@ -91,7 +91,7 @@ namespace Xamarin.Forms
         readonly List<object> _items = new List<object>();
 
         public ListView() : this(ListViewCachingStrategy.RetainElement) { }
-        public ListView(ListViewCachingStrategy strategy) { CachingStrategy = strategy; }
+        public ListView(ListViewCachingStrategy cachingStrategy) { CachingStrategy = cachingStrategy; }
 
         public ListViewCachingStrategy CachingStrategy { get; private set; }
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
