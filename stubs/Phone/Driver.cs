@@ -37,10 +37,13 @@ namespace Phone
             var args = Split(line);
             if (args.Count == 0)
                 return "";
+            UiLoop.Install();
             try
             {
-                var result = Execute(args[0].ToLowerInvariant(), args.Skip(1).ToList());
-                return result + Settle();
+                var command = args[0].ToLowerInvariant();
+                var result = Execute(command, args.Skip(1).ToList());
+                var settled = Settle();
+                return command == "screen" || command == "help" ? result + settled : result + Screen() + settled;
             }
             catch (DriverException e)
             {

@@ -112,7 +112,7 @@ namespace Xamarin.Forms.Xaml
             {
                 while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
                 if (e is XamlParseException) throw e;
-                throw Err(li, e.Message, e);
+                throw Err(li, $"{e.GetType().Name}: {e.Message}", e);
             }
         }
 
