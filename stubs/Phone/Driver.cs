@@ -18,7 +18,7 @@ namespace Phone
 {
     public class Driver
     {
-        public const string Help = "commands: screen | tap <target> [row] | type <target> <text> | enter <target> | pick <target> <item> | toggle <target> | hold <list> <row> | answer <button> | back | outside | tab <title> | cell <row> <col> | sleep | quit  (a target is a number from 'screen' or a text shown on it; quote texts with spaces when more follows)";
+        public const string Help = "commands: screen | tap <target> [row] | type <target> <text> | enter <target> | pick <target> <item> | toggle <target> | hold <list> <row> | answer <button> | back | outside | tab <title> | cell <row> <col> | budini [<vehicle> <position> <psi> <tread> | done] | sleep | quit  (a target is a number from 'screen' or a text shown on it; quote texts with spaces when more follows)";
 
         public App App { get; private set; }
 
@@ -183,6 +183,15 @@ namespace Phone
                             throw new DriverException("no cell at row " + row + ", column " + col);
                         return Tap(cell, 0);
                     }
+                case "budini":
+                    // the Budini gauge app the app opened: take readings, then return them to the app
+                    if (args.Count == 0)
+                        return NativePages.BudiniScreen();
+                    if (args.Count == 1 && args[0].ToLowerInvariant() == "done")
+                        return NativePages.BudiniDone();
+                    if (args.Count == 4)
+                        return NativePages.BudiniReading(args[0], args[1], args[2], args[3]);
+                    throw new DriverException("budini: 'budini <vehicle> <position> <psi> <tread>' takes a reading, 'budini done' returns them to the app");
                 case "sleep":
                     App.SendSleep();
                     Settle();
