@@ -291,7 +291,7 @@ namespace Phone
                 text.AppendLine("tabs: " + string.Join(" | ", tabs.Children.Select(c => c == tabs.CurrentPage ? "[" + c.Title + "]" : c.Title)));
             var toolbar = navigationRoot.ToolbarItems.Concat(tabs != null ? page.ToolbarItems : Enumerable.Empty<ToolbarItem>()).ToList();
             foreach (var item in toolbar)
-                text.AppendLine($"[{++number}] toolbar: {item.Text}");
+                text.AppendLine($"[{++number}] " + Describe(item));
             foreach (var element in Visible(page))
                 Print(text, element, ref number);
             foreach (var popup in PopupNavigation.Instance.PopupStack)
@@ -339,7 +339,8 @@ namespace Phone
                 case ListView list:
                     var rows = new StringBuilder("list: " + list.Cells.Count + " rows" + disabled);
                     for (int i = 0; i < list.Cells.Count; i++)
-                        rows.Append($"\n      {i + 1}. " + string.Join("  ", Visible(list.Cells[i]).Select(CellText).Where(s => !string.IsNullOrEmpty(s))));
+                        rows.Append($"\n      {i + 1}. " + string.Join("  ", Visible(list.Cells[i]).Select(CellText).Where(s => !string.IsNullOrEmpty(s)))
+                            + (list.Cells[i] is ViewCell cell && cell.View != null && !cell.View.BackgroundColor.IsDefault && cell.View.BackgroundColor.A > 0 ? "  (highlighted)" : ""));
                     return rows.ToString();
                 case Image image:
                     return "image: " + SourceName(image.Source) + disabled;
@@ -352,7 +353,7 @@ namespace Phone
                 case WebView web:
                     return "web page";
                 case ToolbarItem item:
-                    return "toolbar: " + item.Text;
+                    return "toolbar: " + (string.IsNullOrEmpty(item.Text) ? SourceName(item.IconImageSource) : item.Text) + (item.IsEnabled ? "" : " (disabled)");
             }
             var texts = Visible(element).OfType<Label>().Select(l => l.Text).Where(s => !string.IsNullOrEmpty(s));
             return "tap area " + element.GetType().Name + ": " + string.Join(" ", texts) + disabled;
@@ -381,6 +382,8 @@ namespace Phone
 
         static bool Usable(Element element)
         {
+            if (element is MenuItem item && !item.IsEnabled)
+                return false;
             for (var e = element; e != null; e = e.Parent)
             {
                 if (e is VisualElement v && (!v.IsVisible || !v.IsEnabled))
@@ -471,7 +474,7 @@ namespace Phone
                 case Entry e: yield return e.Placeholder; yield return e.Text; break;
                 case Editor ed: yield return ed.Text; break;
                 case Picker p: yield return p.Title; break;
-                case ToolbarItem t: yield return t.Text; break;
+                case ToolbarItem t: yield return t.Text; yield return SourceName(t.IconImageSource); break;
                 case RadioButton r: yield return r.Text; break;
                 case AnimationView a: yield return a.Animation; break;
                 case Image i: yield return SourceName(i.Source); break;
