@@ -323,9 +323,10 @@ namespace Phone
             switch (element)
             {
                 case Label label:
-                    return "label: " + label.Text + disabled;
+                    return "label: " + label.Text + disabled + (label.BackgroundColor.IsDefault || label.BackgroundColor.A == 0 ? "" : "  (background " + label.BackgroundColor.ToHex() + ")");
                 case Entry entry:
-                    return $"entry \"{entry.Placeholder}\": {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text)}{disabled}";
+                    return $"entry \"{entry.Placeholder}\": {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text)}{disabled}"
+                        + (entry is Xfx.XfxEntry xfx && !string.IsNullOrEmpty(xfx.ErrorText) ? "  (error: " + xfx.ErrorText + ")" : "");
                 case Editor editor:
                     return "editor: " + editor.Text + disabled;
                 case Button button:

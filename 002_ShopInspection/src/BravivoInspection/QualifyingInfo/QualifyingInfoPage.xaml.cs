@@ -185,6 +185,8 @@ namespace ShopInspection.QualifyingInfo
             }
             viewModel.DriversLicenseExpirationDate = "update";
             viewModel.MedicalCardExpirationDate = "update";
+            viewModel.OrderNextStopLocation = "update";
+            viewModel.LicenseBackgroundColor = Color.Transparent;
             if (Constants.CurrentInspection != null && Constants.CurrentInspection.Truck != null)
             {
                 viewModel.OdometerEntry = Constants.CurrentInspection.Truck.OdometerSys.ToString();
