@@ -310,6 +310,13 @@ namespace Phone
 
         void Print(StringBuilder text, Element element, ref int number)
         {
+            if (element is GridStackLayout cell)
+            {
+                // a damage diagram's cells are touched with "cell <row> <col>", not listed one by one
+                if (cell.Row == 0 && cell.Col == 0)
+                    text.AppendLine("diagram cells: use cell <row> <col>");
+                return;
+            }
             if (Interactive(element))
                 text.Append($"[{++number}] ");
             else if (!(element is Label || element is Image || element is ProgressBar || element is WebView))
@@ -375,9 +382,9 @@ namespace Phone
 
         static bool Interactive(Element element)
         {
-            return element is Button || element is InputView || element is Switch || element is CheckBox || element is Picker
+            return !(element is GridStackLayout) && (element is Button || element is InputView || element is Switch || element is CheckBox || element is Picker
                 || element is ListView || element is AnimationView || element is RadioButton
-                || (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+                || (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
         }
 
         static bool Usable(Element element)
