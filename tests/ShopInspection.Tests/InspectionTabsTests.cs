@@ -15,6 +15,8 @@ namespace ShopInspection.Tests
     {
         public InspectionTabsTests(ApiFixture api) : base(api) { }
 
+        string Lines => Shown.Replace("\r", "");
+
         static string Day(int days) => DateTime.Today.AddDays(days).ToShortDateString();
 
         void Pull(string unit, string trailer = "")
@@ -46,10 +48,10 @@ namespace ShopInspection.Tests
             Assert.Contains("entry \"\": John Smith", Shown);
             Assert.Contains("label: " + Day(20) + "  (background #FFFFFF00)", Shown);
             Assert.Contains("label: " + Day(300), Shown);
-            Assert.Contains("label: Next Stop\nlabel: Ontario, CA", Shown.Replace("\r", ""));
-            Assert.Contains("label: FC-2291\nlabel: Steering gear bolt torque check", Shown.Replace("\r", ""));
-            Assert.Contains("label: 53001\nlabel: Dry", Shown.Replace("\r", ""));
-            Assert.Contains("label: R7702\nlabel: Reefer", Shown.Replace("\r", ""));
+            Assert.Contains("label: Next Stop\nlabel: Ontario, CA", Lines);
+            Assert.Contains("label: FC-2291\nlabel: Steering gear bolt torque check", Lines);
+            Assert.Contains("label: 53001\nlabel: Dry", Lines);
+            Assert.Contains("label: R7702\nlabel: Reefer", Lines);
 
             // pulling over pulled data asks first; an expired licence shows red
             Do("type \"Unit Number\" 4502", "type \"Trailer Number #\" \"\"", "tap Pull Data");
@@ -58,13 +60,13 @@ namespace ShopInspection.Tests
             Assert.Contains("entry \"\": John Smith", Shown);
             Do("tap Pull Data", "answer Yes");
             Assert.Contains("label: " + Day(-10) + "  (background #FFFF0000)", Shown);
-            Assert.Contains("label: Next Stop\nlabel: UT", Shown.Replace("\r", ""));
+            Assert.Contains("label: Next Stop\nlabel: UT", Lines);
 
             // a trailer alone: no operations data and no Damages tab
             Do("type \"Unit Number\" \"\"", "type \"Trailer Number #\" 53150", "tap Pull Data", "answer Yes");
             Assert.Contains("tabs: [Qualifying] | Inspections | Tire Data | Review", Shown);
             Assert.DoesNotContain("Operations Data", Shown);
-            Assert.Contains("label: 53150\nlabel: Dry", Shown.Replace("\r", ""));
+            Assert.Contains("label: 53150\nlabel: Dry", Lines);
         }
 
         [Fact]
@@ -159,7 +161,7 @@ namespace ShopInspection.Tests
             // a trailer alone gets the trailer list, with its spare
             Do("tab Qualifying", "type \"Unit Number\" \"\"", "type \"Trailer Number #\" 53150", "tap Pull Data", "answer Yes", "tab Inspections");
             Assert.Contains("label: Exterior Lights\nlabel: Mud Flaps\nlabel: Warning Lights\nlabel: Brakes\nlabel: Spare Tire",
-                Regex.Replace(Shown.Replace("\r", ""), @"(\[\d+\] animation|image): .*\n", ""));
+                Regex.Replace(Lines, @"(\[\d+\] animation|image): .*\n", ""));
             Assert.DoesNotContain("Horns", Shown);
         }
 
@@ -174,7 +176,7 @@ namespace ShopInspection.Tests
             Do("pick \"Select System Code\" \"013 - Brakes\"");
             Assert.Contains("items: 013-001 - Brake Assembly - Air | 013-003 - Brake Chamber | 013-004 - Slack Adjuster", Shown);
             Do("pick \"Select Assembly Code\" 2", "type \"Enter Comments\" \"chamber leaking\"", "tap Take Photo", "tap Save");
-            Assert.Contains("list: 1 rows\n      1. 4502  013  013-003", Shown.Replace("\r", ""));
+            Assert.Contains("list: 1 rows\n      1. 4502  013  013-003", Lines);
 
             string issues = Regex.Match(Shown, @"\[(\d+)\] list:").Groups[1].Value;
             Do($"tap {issues} 1");
@@ -190,7 +192,7 @@ namespace ShopInspection.Tests
             Assert.Contains("button: Delete Issue(s)", Shown);
             Do($"tap {issues} 2", "tap Delete Issue(s)");
             Assert.Contains("button: Add Issue", Shown);
-            Assert.Contains("list: 1 rows\n      1. 4502  013  013-003", Shown.Replace("\r", ""));
+            Assert.Contains("list: 1 rows\n      1. 4502  013  013-003", Lines);
         }
 
         [Fact]
