@@ -319,6 +319,13 @@ namespace Phone
 
         void Print(StringBuilder text, Element element, ref int number)
         {
+            if (element is GridStackLayout cell)
+            {
+                // a damage diagram's cells are touched with "cell <row> <col>", not listed one by one
+                if (cell.Row == 0 && cell.Col == 0)
+                    text.AppendLine("diagram cells: use cell <row> <col>");
+                return;
+            }
             if (Interactive(element))
                 text.Append($"[{++number}] ");
             else if (!(element is Label || element is Image || element is ProgressBar || element is WebView))
@@ -332,9 +339,10 @@ namespace Phone
             switch (element)
             {
                 case Label label:
-                    return "label: " + label.Text + disabled;
+                    return "label: " + label.Text + disabled + (label.BackgroundColor.IsDefault || label.BackgroundColor.A == 0 ? "" : "  (background " + label.BackgroundColor.ToHex() + ")");
                 case Entry entry:
-                    return $"entry \"{entry.Placeholder}\": {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text)}{disabled}";
+                    return $"entry \"{entry.Placeholder}\": {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text)}{disabled}"
+                        + (entry is Xfx.XfxEntry xfx && !string.IsNullOrEmpty(xfx.ErrorText) ? "  (error: " + xfx.ErrorText + ")" : "");
                 case Editor editor:
                     return "editor: " + editor.Text + disabled;
                 case Button button:
@@ -384,9 +392,9 @@ namespace Phone
 
         static bool Interactive(Element element)
         {
-            return element is Button || element is InputView || element is Switch || element is CheckBox || element is Picker
+            return !(element is GridStackLayout) && (element is Button || element is InputView || element is Switch || element is CheckBox || element is Picker
                 || element is ListView || element is AnimationView || element is RadioButton
-                || (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+                || (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
         }
 
         static bool Usable(Element element)
