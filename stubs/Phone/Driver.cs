@@ -18,9 +18,12 @@ namespace Phone
 {
     public class Driver
     {
-        public const string Help = "commands: screen | tap <target> [row] | type <target> <text> | enter <target> | pick <target> <item> | toggle <target> | hold <list> <row> | answer <button> | back | outside | tab <title> | cell <row> <col> | sleep | quit  (a target is a number from 'screen' or a text shown on it; quote texts with spaces when more follows)";
+        public const string Help = "commands: screen | tap <target> [row] | type <target> <text> | enter <target> | pick <target> <item> | toggle <target> | hold <list> <row> | answer <button> | back | outside | tab <title> | cell <row> <col> | sleep | pace <ms> | quit  (a target is a number from 'screen' or a text shown on it; quote texts with spaces when more follows)";
 
         public App App { get; private set; }
+
+        // Virtual time the app runs after a command before the screen is printed; 0: until it is idle.
+        int pace;
 
         public string Start()
         {
@@ -183,6 +186,10 @@ namespace Phone
                             throw new DriverException("no cell at row " + row + ", column " + col);
                         return Tap(cell, 0);
                     }
+                case "pace":
+                    // a person glancing at the screen every <ms> of app time (to see progress), 0 to wait for the app again
+                    pace = Number(Arg(args, 0));
+                    return "";
                 case "sleep":
                     App.SendSleep();
                     Settle();
@@ -238,7 +245,7 @@ namespace Phone
         // Runs the UI dispatcher until the app is idle or waits on the person; reports errors the app raised.
         string Settle()
         {
-            UiLoop.RunUntilIdle();
+            UiLoop.RunUntilIdle(pace > 0 ? TimeSpan.FromMilliseconds(pace) : (TimeSpan?)null);
             var text = new StringBuilder();
             foreach (var error in UiLoop.Errors)
                 text.AppendLine("app error: " + error);
