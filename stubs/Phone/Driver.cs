@@ -18,9 +18,12 @@ namespace Phone
 {
     public class Driver
     {
-        public const string Help = "commands: screen | tap <target> [row] | type <target> <text> | enter <target> | pick <target> <item> | toggle <target> | hold <list> <row> | answer <button> | back | outside | tab <title> | cell <row> <col> | budini [<vehicle> <position> <psi> <tread> | done] | sleep | quit  (a target is a number from 'screen' or a text shown on it; quote texts with spaces when more follows)";
+        public const string Help = "commands: screen | tap <target> [row] | type <target> <text> | enter <target> | pick <target> <item> | toggle <target> | hold <list> <row> | answer <button> | back | outside | tab <title> | cell <row> <col> | budini [<vehicle> <position> <psi> <tread> | done] | sleep | pace <ms> | quit  (a target is a number from 'screen' or a text shown on it; quote texts with spaces when more follows)";
 
         public App App { get; private set; }
+
+        // Virtual time the app runs after a command before the screen is printed; 0: until it is idle.
+        int pace;
 
         public string Start()
         {
@@ -192,6 +195,10 @@ namespace Phone
                     if (args.Count == 4)
                         return NativePages.BudiniReading(args[0], args[1], args[2], args[3]);
                     throw new DriverException("budini: 'budini <vehicle> <position> <psi> <tread>' takes a reading, 'budini done' returns them to the app");
+                case "pace":
+                    // a person glancing at the screen every <ms> of app time (to see progress), 0 to wait for the app again
+                    pace = Number(Arg(args, 0));
+                    return "";
                 case "sleep":
                     App.SendSleep();
                     Settle();
@@ -247,7 +254,7 @@ namespace Phone
         // Runs the UI dispatcher until the app is idle or waits on the person; reports errors the app raised.
         string Settle()
         {
-            UiLoop.RunUntilIdle();
+            UiLoop.RunUntilIdle(pace > 0 ? TimeSpan.FromMilliseconds(pace) : (TimeSpan?)null);
             var text = new StringBuilder();
             foreach (var error in UiLoop.Errors)
                 text.AppendLine("app error: " + error);
