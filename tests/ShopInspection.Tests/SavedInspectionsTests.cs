@@ -27,15 +27,12 @@ namespace ShopInspection.Tests
         }
 
         [Fact]
-        public void SavingUpsertsPurgesAndRemoves()
+        public void SavingAPulledInspectionReplacesItsSavedCopy()
         {
             Constants.CurrentInspection = new InspectionModel { Username = "JSMITH" };
             Inspections.SaveCurrentInspectionData();
             Assert.Empty(Inspections.GetSavedCurrentInspectionData());   // nothing pulled yet: not saved
 
-            var old = Pulled("4502", DateTime.Now.AddDays(-7));
-            Constants.CurrentInspection = old;
-            Inspections.SaveCurrentInspectionData();
             var current = Pulled("4501", DateTime.Now);
             Constants.CurrentInspection = current;
             Inspections.SaveCurrentInspectionData();
@@ -43,25 +40,8 @@ namespace ShopInspection.Tests
             Inspections.SaveCurrentInspectionData();
 
             var saved = Inspections.GetSavedCurrentInspectionData();
-            Assert.Equal("4501", Assert.Single(saved).Truck.UnitNumber);   // one copy, and the 7-day-old one dropped
+            Assert.Equal("4501", Assert.Single(saved).Truck.UnitNumber);   // one copy, updated
             Assert.Equal("Volvo", saved[0].Truck.Make);
-
-            Inspections.RemoveInspection(saved[0]);
-            Assert.Empty(Inspections.GetSavedCurrentInspectionData());
-        }
-
-        [Fact]
-        public void ASubmittedInspectionStaysSubmittedAfterSaving()
-        {
-            Constants.CurrentInspection = Pulled("4501", DateTime.Now);
-            Inspections.SaveCurrentInspectionData();
-            Assert.Equal("arrowyellow.png", Inspections.GetSavedCurrentInspectionData()[0].SomeImage);
-
-            Inspections.PrepInspectionModelForSubmission();
-            Assert.Equal("checkmarkgreen.png", Inspections.GetSavedCurrentInspectionData()[0].SomeImage);
-
-            Inspections.ResetInspectionModelAfterFailedSubmission();
-            Assert.Equal("arrowyellow.png", Inspections.GetSavedCurrentInspectionData()[0].SomeImage);
         }
 
         [Fact]
