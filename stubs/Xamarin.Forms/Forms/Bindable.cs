@@ -36,7 +36,6 @@ namespace Xamarin.Forms
         public Type DeclaringType { get; }
         public object DefaultValue { get; }
         public BindingMode DefaultBindingMode { get; }
-        public bool IsReadOnly => false;
         internal bool IsAttached { get; }
         internal ValidateValueDelegate ValidateValue { get; }
         internal BindingPropertyChangedDelegate PropertyChanged { get; }
@@ -124,7 +123,7 @@ namespace Xamarin.Forms
 
             var slot = GetSlot(property, true);
             var binding = slot.Binding;
-            if (!fromBinding && !inherited && binding != null && (binding.Mode == BindingMode.OneWay || binding.Mode == BindingMode.OneTime))
+            if (!fromBinding && !inherited && binding != null && binding.Mode == BindingMode.OneWay)
             {
                 RemoveBinding(property);
                 binding = null;
@@ -143,25 +142,6 @@ namespace Xamarin.Forms
             }
             if (!same && !fromBinding && binding != null && (binding.Mode == BindingMode.TwoWay || binding.Mode == BindingMode.OneWayToSource))
                 binding.PushToSource();
-        }
-
-        public void ClearValue(BindableProperty property)
-        {
-            var slot = GetSlot(property, false);
-            if (slot == null || !slot.IsSet) return;
-            var old = slot.Value;
-            var def = property.DefaultValueCreator != null ? property.DefaultValueCreator(this) : property.DefaultValue;
-            slot.IsSet = false;
-            slot.Inherited = false;
-            if (!Equals(old, def))
-            {
-                property.PropertyChanging?.Invoke(this, old, def);
-                OnPropertyChanging(property.PropertyName);
-                slot.Value = def;
-                property.PropertyChanged?.Invoke(this, old, def);
-                OnPropertyChanged(property.PropertyName);
-            }
-            else slot.Value = def;
         }
 
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
@@ -204,15 +184,6 @@ namespace Xamarin.Forms
                     if (s.Binding != null) expressions.Add(s.Binding);
             foreach (var e in expressions) e.OnBindingContextChanged();
             OnBindingContextChanged();
-        }
-
-        protected void ApplyBindings()
-        {
-            List<BindingExpression> expressions = new List<BindingExpression>();
-            lock (_slots)
-                foreach (var s in _slots.Values)
-                    if (s.Binding != null) expressions.Add(s.Binding);
-            foreach (var e in expressions) e.Apply();
         }
 
         protected virtual void OnBindingContextChanged() => BindingContextChanged?.Invoke(this, EventArgs.Empty);

@@ -34,7 +34,6 @@ namespace Xamarin.Forms
 
     public class Binding : BindingBase
     {
-        public const string SelfPath = ".";
         public Binding() { }
         public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null,
             string stringFormat = null, object source = null)

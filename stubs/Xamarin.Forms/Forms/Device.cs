@@ -10,21 +10,14 @@ namespace Xamarin.Forms
 {
     public static class Device
     {
-        public const string iOS = "iOS";
-        public const string Android = "Android";
-        public const string UWP = "UWP";
         internal const double DefaultFontSize = 14;
 
-        public static TargetIdiom Idiom { get; internal set; } = TargetIdiom.Tablet;
-        public static string RuntimePlatform => Android;
-        [Obsolete("Use RuntimePlatform")]
-        public static TargetPlatform OS => TargetPlatform.Android;
+        public static TargetIdiom Idiom { get; } = TargetIdiom.Tablet;
 
         public static void StartTimer(TimeSpan interval, Func<bool> callback) => UiLoop.StartTimer(interval, callback);
         public static void BeginInvokeOnMainThread(Action action) => UiLoop.Post(action);
 
         /// <summary>Fixed sizes (no platform needed).</summary>
-        public static double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => GetNamedSize(size, targetElementType);
         public static double GetNamedSize(NamedSize size, Type targetElementType)
         {
             switch (size)
@@ -33,15 +26,10 @@ namespace Xamarin.Forms
                 case NamedSize.Small: return 12;
                 case NamedSize.Medium: return 16;
                 case NamedSize.Large: return 20;
-                case NamedSize.Header: return 14;
                 case NamedSize.Title: return 24;
-                case NamedSize.Subtitle: return 16;
-                case NamedSize.Caption: return 12;
-                case NamedSize.Body: return 14;
                 default: return DefaultFontSize;
             }
         }
-        public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
     }
 }
 
@@ -99,9 +87,6 @@ namespace Xamarin.Forms.Internals
 
         /// <summary>Exceptions thrown by posted work and timers (async void exceptions included).</summary>
         public static List<Exception> Errors { get; } = new List<Exception>();
-
-        /// <summary>The loop's SynchronizationContext.</summary>
-        public static SynchronizationContext Context => s_context;
 
         /// <summary>Outstanding async void operations (OperationStarted minus OperationCompleted).</summary>
         public static int OutstandingOperations => Volatile.Read(ref s_context.Operations);

@@ -128,11 +128,6 @@ namespace Xamarin.Forms
             _owner.RemoveLogicalChild(item);
             _removed?.Invoke(item);
         }
-        protected override void SetItem(int index, T item)
-        {
-            RemoveItem(index);
-            InsertItem(index, item);
-        }
         protected override void ClearItems()
         {
             var items = new List<T>(this);

@@ -163,10 +163,7 @@ namespace Xamarin.Forms
         public Page RootPage { get { lock (_stack) return _stack.FirstOrDefault(); } }
         internal IReadOnlyList<Page> Stack { get { lock (_stack) return _stack.ToArray(); } }
 
-        public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-        public static bool GetHasBackButton(Page page) => (bool)page.GetValue(HasBackButtonProperty);
-        public static void SetHasBackButton(Page page, bool value) => page.SetValue(HasBackButtonProperty, value);
 
         void PushPage(Page page)
         {
@@ -258,8 +255,6 @@ namespace Xamarin.Forms
         }
     }
 
-    public enum ToolbarItemOrder { Default, Primary, Secondary }
-
     public class MenuItem : Element
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(MenuItem), null);
@@ -292,8 +287,6 @@ namespace Xamarin.Forms
 
     public class ToolbarItem : MenuItem
     {
-        public ToolbarItemOrder Order { get; set; }
-        public int Priority { get; set; }
     }
 }
 
@@ -318,7 +311,6 @@ namespace Xamarin.Forms.Internals
         /// <summary>Null for the one-button alert.</summary>
         public string Accept { get; }
         public string Cancel { get; }
-        public bool IsAnswered => _tcs.Task.IsCompleted;
         internal Task<bool> Task => _tcs.Task;
 
         /// <summary>Pending alerts, oldest first (thread-safe snapshot).</summary>

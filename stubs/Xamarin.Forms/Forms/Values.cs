@@ -4,22 +4,20 @@ using System.Globalization;
 
 namespace Xamarin.Forms
 {
-    public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource, OneTime }
+    public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource }
     public enum StackOrientation { Vertical, Horizontal }
     public enum TextAlignment { Start, Center, End }
     public enum LayoutAlignment { Start = 0, Center = 1, End = 2, Fill = 3 }
-    public enum ReturnType { Default, Done, Go, Next, Search, Send }
-    public enum ScrollBarVisibility { Default, Always, Never }
-    public enum ListViewCachingStrategy { RetainElement = 0, RecycleElement = 1, RecycleElementAndDataTemplate = 3 }
+    public enum ReturnType { Default, Done, Go, Next }
+    public enum ScrollBarVisibility { Default, Never }
+    public enum ListViewCachingStrategy { RetainElement = 0, RecycleElement = 1 }
     [Flags]
     public enum AbsoluteLayoutFlags
     {
-        None = 0, XProportional = 1 << 0, YProportional = 1 << 1, WidthProportional = 1 << 2, HeightProportional = 1 << 3,
-        PositionProportional = XProportional | YProportional, SizeProportional = WidthProportional | HeightProportional, All = ~0
+        None = 0, All = ~0
     }
-    public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
-    public enum TargetPlatform { Other, iOS, Android, WinPhone, Windows }
-    public enum NamedSize { Default = 0, Micro = 1, Small = 2, Medium = 3, Large = 4, Body = 5, Header = 6, Title = 7, Subtitle = 8, Caption = 9 }
+    public enum TargetIdiom { Phone, Tablet }
+    public enum NamedSize { Micro = 1, Small = 2, Medium = 3, Large = 4, Title = 7 }
     public enum GridUnitType { Absolute, Star, Auto }
 
     public struct Color

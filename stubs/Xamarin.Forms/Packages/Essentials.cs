@@ -63,7 +63,7 @@ namespace Xamarin.Essentials
         public static void Clear() => Update(v => v.Clear());
     }
 
-    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+    public enum NetworkAccess { None, Internet }
 
     public static class Connectivity
     {
@@ -75,7 +75,7 @@ namespace Xamarin.Essentials
                 ? NetworkAccess.Internet : NetworkAccess.None;
     }
 
-    public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted }
+    public enum PermissionStatus { Denied, Granted }
 
     public static class Permissions
     {

@@ -51,7 +51,7 @@ namespace Plugin.Media.Abstractions
         Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default);
     }
 
-    public enum PhotoSize { Small, Medium, Large, Full, Custom, MaxWidthHeight }
+    public enum PhotoSize { Small, Large, Full }
 
     public class StoreMediaOptions
     {

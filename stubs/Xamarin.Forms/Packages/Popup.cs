@@ -195,7 +195,7 @@ namespace Rg.Plugins.Popup.Interfaces.Animations
 
 namespace Rg.Plugins.Popup.Enums
 {
-    public enum MoveAnimationOptions { Center, Left, Right, Top, Bottom }
+    public enum MoveAnimationOptions { Center }
 }
 
 namespace Rg.Plugins.Popup.Animations
