@@ -9,7 +9,6 @@ namespace Xamarin.Forms
 {
     public abstract class TypeConverter
     {
-        public virtual bool CanConvertFrom(Type sourceType) => sourceType == typeof(string);
         public virtual object ConvertFromInvariantString(string value) => throw new NotSupportedException(GetType().Name + " cannot convert \"" + value + "\"");
     }
 

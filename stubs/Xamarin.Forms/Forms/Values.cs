@@ -57,8 +57,6 @@ namespace Xamarin.Forms
                 default: return Default;
             }
         }
-        public Color MultiplyAlpha(double alpha) => new Color(R, G, B, A * alpha);
-        public Color WithAlpha(double alpha) => new Color(R, G, B, alpha);
         public string ToHex()
         {
             if (IsDefault) return "Default";
@@ -77,24 +75,9 @@ namespace Xamarin.Forms
         public static readonly Color Black = FromRgb(0, 0, 0);
         public static readonly Color White = FromRgb(255, 255, 255);
         public static readonly Color Red = FromRgb(255, 0, 0);
-        public static readonly Color Green = FromRgb(0, 128, 0);
         public static readonly Color Blue = FromRgb(0, 0, 255);
         public static readonly Color Yellow = FromRgb(255, 255, 0);
-        public static readonly Color Gray = FromRgb(128, 128, 128);
         public static readonly Color LightGray = FromRgb(211, 211, 211);
-        public static readonly Color DarkGray = FromRgb(169, 169, 169);
-        public static readonly Color Silver = FromRgb(192, 192, 192);
-        public static readonly Color Orange = FromRgb(255, 165, 0);
-        public static readonly Color Purple = FromRgb(128, 0, 128);
-        public static readonly Color Pink = FromRgb(255, 192, 203);
-        public static readonly Color Brown = FromRgb(165, 42, 42);
-        public static readonly Color Navy = FromRgb(0, 0, 128);
-        public static readonly Color Aqua = FromRgb(0, 255, 255);
-        public static readonly Color Lime = FromRgb(0, 255, 0);
-        public static readonly Color Maroon = FromRgb(128, 0, 0);
-        public static readonly Color Olive = FromRgb(128, 128, 0);
-        public static readonly Color Teal = FromRgb(0, 128, 128);
-        public static readonly Color Fuchsia = FromRgb(255, 0, 255);
     }
 
     public struct Thickness
@@ -106,8 +89,6 @@ namespace Xamarin.Forms
         public Thickness(double uniformSize) : this(uniformSize, uniformSize, uniformSize, uniformSize) { }
         public Thickness(double horizontalSize, double verticalSize) : this(horizontalSize, verticalSize, horizontalSize, verticalSize) { }
         public Thickness(double left, double top, double right, double bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-        public double HorizontalThickness => Left + Right;
-        public double VerticalThickness => Top + Bottom;
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
         public static implicit operator Thickness(Size size) => new Thickness(size.Width, size.Height, size.Width, size.Height);
         public override bool Equals(object obj) => obj is Thickness t && t == this;
@@ -146,9 +127,6 @@ namespace Xamarin.Forms
         }
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
-        public bool IsAuto => GridUnitType == GridUnitType.Auto;
-        public bool IsStar => GridUnitType == GridUnitType.Star;
         public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
         public override bool Equals(object obj) => obj is GridLength g && g.Value == Value && g.GridUnitType == GridUnitType;
         public override int GetHashCode() => HashCode.Combine(Value, GridUnitType);
@@ -205,10 +183,8 @@ namespace Xamarin.Forms
         public static readonly Easing Linear = new Easing(x => x);
         public static readonly Easing SinOut = new Easing(x => Math.Sin(x * Math.PI * 0.5));
         public static readonly Easing SinIn = new Easing(x => 1.0 - Math.Cos(x * Math.PI * 0.5));
-        public static readonly Easing SinInOut = new Easing(x => -Math.Cos(Math.PI * x) / 2.0 + 0.5);
         public static readonly Easing CubicIn = new Easing(x => x * x * x);
         public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1.0, 3.0) + 1.0);
-        public static readonly Easing CubicInOut = new Easing(x => x < 0.5 ? Math.Pow(x * 2.0, 3.0) / 2.0 : (Math.Pow((x - 1) * 2.0, 3.0) + 2.0) / 2.0);
         public static readonly Easing BounceOut = new Easing(p =>
         {
             if (p < 1 / 2.75f) return 7.5625f * p * p;
@@ -216,9 +192,6 @@ namespace Xamarin.Forms
             if (p < 2.5f / 2.75f) { p -= 2.25f / 2.75f; return 7.5625f * p * p + .9375f; }
             p -= 2.625f / 2.75f; return 7.5625f * p * p + .984375f;
         });
-        public static readonly Easing BounceIn = new Easing(p => 1.0 - BounceOut.Ease(1 - p));
-        public static readonly Easing SpringIn = new Easing(x => x * x * ((1.70158 + 1) * x - 1.70158));
-        public static readonly Easing SpringOut = new Easing(x => (x - 1) * (x - 1) * ((1.70158 + 1) * (x - 1) + 1.70158) + 1);
     }
 
     public class Keyboard

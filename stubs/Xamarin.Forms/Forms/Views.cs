@@ -86,7 +86,6 @@ namespace Xamarin.Forms
         public double Y => (double)GetValue(YProperty);
         public double Width => (double)GetValue(WidthProperty);
         public double Height => (double)GetValue(HeightProperty);
-        public Rectangle Bounds => new Rectangle(X, Y, Width, Height);
         public bool IsFocused => (bool)GetValue(IsFocusedProperty);
 
         public ResourceDictionary Resources

@@ -226,7 +226,5 @@ namespace Rg.Plugins.Popup.Extensions
 {
     public static class NavigationExtension
     {
-        public static Task PushPopupAsync(this INavigation sender, PopupPage page, bool animate = true) =>
-            PopupNavigation.Instance.PushAsync(page, animate);
     }
 }
