@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Forms (animations): IAnimatable, Animation, AnimationExtensions, ViewExtensions. Headless: after `length` virtual ms the final values are applied and `finished` runs.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms.Internals;
@@ -9,11 +8,9 @@ namespace Xamarin.Forms
 {
     public interface IAnimatable
     {
-        void BatchBegin();
-        void BatchCommit();
     }
 
-    public class Animation : IEnumerable
+    public class Animation
     {
         readonly List<Animation> _children = new List<Animation>();
         readonly Action<double> _step;
@@ -35,17 +32,8 @@ namespace Xamarin.Forms
             _children.Add(animation ?? throw new ArgumentNullException(nameof(animation)));
         }
 
-        public Animation Insert(double beginAt, double finishAt, Animation animation) { Add(beginAt, finishAt, animation); return this; }
-
-        public Animation WithConcurrent(Animation animation, double beginAt = 0.0f, double finishAt = 1.0f) { Add(beginAt, finishAt, animation); return this; }
-
-        public Animation WithConcurrent(Action<double> callback, double start = 0.0f, double end = 1.0f, Easing easing = null, double beginAt = 0.0f, double finishAt = 1.0f)
-            => WithConcurrent(new Animation(callback, start, end, easing), beginAt, finishAt);
-
         public void Commit(IAnimatable owner, string name, uint rate = 16, uint length = 250, Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
             => owner.Animate(name, this, rate, length, easing, finished, repeat);
-
-        public IEnumerator GetEnumerator() => _children.GetEnumerator();
 
         /// <summary>Applies the end values: this animation's callback, then each child's in the order they were added.</summary>
         internal void ApplyFinal()
@@ -95,14 +83,6 @@ namespace Xamarin.Forms
             Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
             => Start(self, name, length, () => callback(end), finished, repeat);
 
-        public static void Animate(this IAnimatable self, string name, Action<double> callback, uint rate = 16, uint length = 250, Easing easing = null,
-            Action<double, bool> finished = null, Func<bool> repeat = null)
-            => Start(self, name, length, () => callback(1.0), finished, repeat);
-
-        public static void Animate<T>(this IAnimatable self, string name, Func<double, T> transform, Action<T> callback, uint rate = 16, uint length = 250,
-            Easing easing = null, Action<T, bool> finished = null, Func<bool> repeat = null)
-            => Start(self, name, length, () => callback(transform(1.0)), finished == null ? null : (Action<double, bool>)((v, c) => finished(transform(v), c)), repeat);
-
         static void Start(IAnimatable self, string name, uint length, Action applyFinal, Action<double, bool> finished, Func<bool> repeat)
         {
             if (self == null) throw new ArgumentNullException(nameof(self));
@@ -117,9 +97,7 @@ namespace Xamarin.Forms
                     if (!s_running.TryGetValue((self, name), out var current) || current != info) return false;
                     s_running.Remove((self, name));
                 }
-                self.BatchBegin();
                 applyFinal();
-                self.BatchCommit();
                 finished?.Invoke(1.0, false);
                 if (repeat == null || !repeat()) return false;
                 lock (s_running) s_running[(self, name)] = info;
@@ -135,24 +113,6 @@ namespace Xamarin.Forms
 
         public static Task<bool> ScaleTo(this VisualElement view, double scale, uint length = 250, Easing easing = null)
             => AnimateTo(view, nameof(ScaleTo), v => view.Scale = v, view.Scale, scale, length, easing);
-
-        public static Task<bool> RotateTo(this VisualElement view, double rotation, uint length = 250, Easing easing = null)
-            => AnimateTo(view, nameof(RotateTo), v => view.Rotation = v, view.Rotation, rotation, length, easing);
-
-        public static Task<bool> TranslateTo(this VisualElement view, double x, double y, uint length = 250, Easing easing = null)
-        {
-            var tcs = new TaskCompletionSource<bool>();
-            view.Animate(nameof(TranslateTo), new Animation().WithConcurrent(v => view.TranslationX = v, view.TranslationX, x)
-                .WithConcurrent(v => view.TranslationY = v, view.TranslationY, y), 16, length, easing, (v, cancelled) => tcs.TrySetResult(cancelled));
-            return tcs.Task;
-        }
-
-        public static Task<bool> LayoutTo(this VisualElement view, Rectangle bounds, uint length = 250, Easing easing = null)
-        {
-            var tcs = new TaskCompletionSource<bool>();
-            view.Animate(nameof(LayoutTo), v => view.Layout(bounds), 16, length, easing, (v, cancelled) => tcs.TrySetResult(cancelled));
-            return tcs.Task;
-        }
 
         internal static Task<bool> AnimateTo(VisualElement view, string name, Action<double> set, double start, double end, uint length, Easing easing)
         {

@@ -20,7 +20,6 @@ namespace Xamarin.Forms
 
         protected Element() { }
 
-
         public Element Parent
         {
             get => _parent;

@@ -12,12 +12,6 @@ using System.Windows.Input;
 
 namespace Xamarin.Forms
 {
-    public class FocusEventArgs : EventArgs
-    {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused) { VisualElement = visualElement; IsFocused = isFocused; }
-        public VisualElement VisualElement { get; }
-        public bool IsFocused { get; }
-    }
     public class TextChangedEventArgs : EventArgs
     {
         public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
@@ -58,14 +52,9 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty ScaleXProperty = BindableProperty.Create(nameof(ScaleX), typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty ScaleYProperty = BindableProperty.Create(nameof(ScaleY), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty RotationProperty = BindableProperty.Create(nameof(Rotation), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty XProperty = BindableProperty.Create(nameof(X), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty YProperty = BindableProperty.Create(nameof(Y), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty WidthProperty = BindableProperty.Create(nameof(Width), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty HeightProperty = BindableProperty.Create(nameof(Height), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty IsFocusedProperty = BindableProperty.Create(nameof(IsFocused), typeof(bool), typeof(VisualElement), false);
@@ -76,14 +65,9 @@ namespace Xamarin.Forms
         public double Scale { get => (double)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
         public double ScaleX { get => (double)GetValue(ScaleXProperty); set => SetValue(ScaleXProperty, value); }
         public double ScaleY { get => (double)GetValue(ScaleYProperty); set => SetValue(ScaleYProperty, value); }
-        public double Rotation { get => (double)GetValue(RotationProperty); set => SetValue(RotationProperty, value); }
-        public double TranslationX { get => (double)GetValue(TranslationXProperty); set => SetValue(TranslationXProperty, value); }
-        public double TranslationY { get => (double)GetValue(TranslationYProperty); set => SetValue(TranslationYProperty, value); }
         public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
         public double WidthRequest { get => (double)GetValue(WidthRequestProperty); set => SetValue(WidthRequestProperty, value); }
         public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
-        public double X => (double)GetValue(XProperty);
-        public double Y => (double)GetValue(YProperty);
         public double Width => (double)GetValue(WidthProperty);
         public double Height => (double)GetValue(HeightProperty);
         public bool IsFocused => (bool)GetValue(IsFocusedProperty);
@@ -95,25 +79,18 @@ namespace Xamarin.Forms
         }
 
         public event EventHandler SizeChanged;
-        public event EventHandler<FocusEventArgs> Focused;
-        public event EventHandler<FocusEventArgs> Unfocused;
 
         /// <summary>Gives the element its bounds (the host plays the platform's layout pass); raises SizeChanged when the size changes.</summary>
         public void Layout(Rectangle bounds)
         {
             bool sizeChanged = bounds.Width != Width || bounds.Height != Height;
-            SetValueCore(XProperty, bounds.X, true, false);
-            SetValueCore(YProperty, bounds.Y, true, false);
             SetValueCore(WidthProperty, bounds.Width, true, false);
             SetValueCore(HeightProperty, bounds.Height, true, false);
             if (sizeChanged)
             {
-                OnSizeAllocated(bounds.Width, bounds.Height);
                 SizeChanged?.Invoke(this, EventArgs.Empty);
             }
         }
-
-        protected virtual void OnSizeAllocated(double width, double height) { }
 
         /// <summary>Headless focus: always succeeds; the previously focused element is unfocused.</summary>
         public bool Focus()
@@ -122,7 +99,6 @@ namespace Xamarin.Forms
             if (s_focused.TryGetTarget(out var previous) && previous != null && previous != this) previous.Unfocus();
             s_focused = new WeakReference<VisualElement>(this);
             SetValueCore(IsFocusedProperty, true, true, false);
-            Focused?.Invoke(this, new FocusEventArgs(this, true));
             return true;
         }
 
@@ -131,11 +107,7 @@ namespace Xamarin.Forms
             if (!IsFocused) return;
             SetValueCore(IsFocusedProperty, false, true, false);
             if (s_focused.TryGetTarget(out var f) && f == this) s_focused = new WeakReference<VisualElement>(null);
-            Unfocused?.Invoke(this, new FocusEventArgs(this, false));
         }
-
-        public void BatchBegin() { }
-        public void BatchCommit() { }
     }
 
     public class View : VisualElement
@@ -169,17 +141,13 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(TapGestureRecognizer), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TapGestureRecognizer), null);
-        public static readonly BindableProperty NumberOfTapsRequiredProperty = BindableProperty.Create(nameof(NumberOfTapsRequired), typeof(int), typeof(TapGestureRecognizer), 1);
 
         public TapGestureRecognizer() { }
         [Obsolete("Deprecated: use Command or Tapped")]
         public TapGestureRecognizer(Action<View, object> tappedCallback) { TappedCallback = tappedCallback ?? throw new ArgumentNullException(nameof(tappedCallback)); }
-        [Obsolete("Deprecated: use Command or Tapped")]
-        public TapGestureRecognizer(Action<View> tappedCallback) : this((v, o) => tappedCallback(v)) { }
 
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public int NumberOfTapsRequired { get => (int)GetValue(NumberOfTapsRequiredProperty); set => SetValue(NumberOfTapsRequiredProperty, value); }
         [Obsolete] public Action<View, object> TappedCallback { get; set; }
         [Obsolete] public object TappedCallbackParameter { get; set; }
 
@@ -203,8 +171,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Label), Device.DefaultFontSize);
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
-        [Obsolete("Use HorizontalTextAlignmentProperty")] public static readonly BindableProperty XAlignProperty = HorizontalTextAlignmentProperty;
-        [Obsolete("Use VerticalTextAlignmentProperty")] public static readonly BindableProperty YAlignProperty = VerticalTextAlignmentProperty;
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Label), default(Thickness));
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
@@ -214,7 +180,6 @@ namespace Xamarin.Forms
         public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
         public TextAlignment VerticalTextAlignment { get => (TextAlignment)GetValue(VerticalTextAlignmentProperty); set => SetValue(VerticalTextAlignmentProperty, value); }
         [Obsolete("Use HorizontalTextAlignment")] public TextAlignment XAlign { get => HorizontalTextAlignment; set => HorizontalTextAlignment = value; }
-        [Obsolete("Use VerticalTextAlignment")] public TextAlignment YAlign { get => VerticalTextAlignment; set => VerticalTextAlignment = value; }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
     }
 
@@ -305,7 +270,6 @@ namespace Xamarin.Forms
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public bool IsPressed { get; private set; }
 
         public event EventHandler Clicked;
         public event EventHandler Pressed;
@@ -322,13 +286,11 @@ namespace Xamarin.Forms
         public void SendPressed()
         {
             if (!IsEnabled) return;
-            IsPressed = true;
             Pressed?.Invoke(this, EventArgs.Empty);
         }
         public void SendReleased()
         {
             if (!IsEnabled) return;
-            IsPressed = false;
             Released?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -344,13 +306,11 @@ namespace Xamarin.Forms
 
     public class CheckBox : View
     {
-        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((CheckBox)b).CheckedChanged?.Invoke(b, new CheckedChangedEventArgs((bool)n)));
+        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay);
         public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(CheckBox), Color.Default);
 
         public bool IsChecked { get => (bool)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
         public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
-        public event EventHandler<CheckedChangedEventArgs> CheckedChanged;
     }
 
     public class Picker : View
@@ -461,7 +421,6 @@ namespace Xamarin.Forms
     public abstract class ImageSource : Element
     {
         protected ImageSource() { }
-        public virtual bool IsEmpty => false;
         public static ImageSource FromFile(string file) => new FileImageSource { File = file };
         public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Stream = token => Task.Run(stream, token) };
         public static implicit operator ImageSource(string source) => source == null ? null : FromFile(source);
@@ -471,7 +430,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty FileProperty = BindableProperty.Create(nameof(File), typeof(string), typeof(FileImageSource), default(string));
         public string File { get => (string)GetValue(FileProperty); set => SetValue(FileProperty, value); }
-        public override bool IsEmpty => string.IsNullOrEmpty(File);
         public override string ToString() => "File: " + File;
         public static implicit operator FileImageSource(string file) => file == null ? null : (FileImageSource)FromFile(file);
         public static implicit operator string(FileImageSource file) => file?.File;
@@ -481,7 +439,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty StreamProperty = BindableProperty.Create(nameof(Stream), typeof(Func<CancellationToken, Task<Stream>>), typeof(StreamImageSource), null);
         public virtual Func<CancellationToken, Task<Stream>> Stream { get => (Func<CancellationToken, Task<Stream>>)GetValue(StreamProperty); set => SetValue(StreamProperty, value); }
-        public override bool IsEmpty => Stream == null;
     }
 
     public class ProgressBar : View
@@ -516,7 +473,6 @@ namespace Xamarin.Forms
 
     public abstract class WebViewSource : BindableObject
     {
-        public static implicit operator WebViewSource(Uri url) => new UrlWebViewSource { Url = url?.AbsoluteUri };
         public static implicit operator WebViewSource(string url) => new UrlWebViewSource { Url = url };
     }
 
@@ -524,13 +480,5 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty UrlProperty = BindableProperty.Create(nameof(Url), typeof(string), typeof(UrlWebViewSource), default(string));
         public string Url { get => (string)GetValue(UrlProperty); set => SetValue(UrlProperty, value); }
-    }
-
-    public class HtmlWebViewSource : WebViewSource
-    {
-        public static readonly BindableProperty HtmlProperty = BindableProperty.Create(nameof(Html), typeof(string), typeof(HtmlWebViewSource), default(string));
-        public static readonly BindableProperty BaseUrlProperty = BindableProperty.Create(nameof(BaseUrl), typeof(string), typeof(HtmlWebViewSource), default(string));
-        public string Html { get => (string)GetValue(HtmlProperty); set => SetValue(HtmlProperty, value); }
-        public string BaseUrl { get => (string)GetValue(BaseUrlProperty); set => SetValue(BaseUrlProperty, value); }
     }
 }
