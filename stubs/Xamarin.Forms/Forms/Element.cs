@@ -20,6 +20,7 @@ namespace Xamarin.Forms
 
         protected Element() { }
 
+
         public Element Parent
         {
             get => _parent;
