@@ -1,6 +1,4 @@
 // Stand-in for Xamarin.Forms (application): Application.Current, MainPage (parenting + appearing), modal pages, Resources, and the host's start/sleep/resume entry points.
-using System;
-using System.Collections.Generic;
 
 namespace Xamarin.Forms
 {
@@ -9,13 +7,12 @@ namespace Xamarin.Forms
         static Application s_current;
         Page _mainPage;
         ResourceDictionary _resources;
-        internal readonly List<Page> ModalPages = new List<Page>();
 
         public Application() { Current = this; }
 
         public static Application Current { get => s_current; set => s_current = value; }
 
-        /// <summary>Setting it makes the old root disappear (modal pages are dropped) and the new root appear.</summary>
+        /// <summary>Setting it makes the old root disappear and the new root appear.</summary>
         public Page MainPage
         {
             get => _mainPage;
@@ -24,8 +21,6 @@ namespace Xamarin.Forms
                 if (_mainPage == value) return;
                 OnPropertyChanging();
                 var old = _mainPage;
-                foreach (var modal in ModalPages.ToArray()) { modal.SendDisappearing(); RemoveLogicalChild(modal); }
-                ModalPages.Clear();
                 if (old != null)
                 {
                     old.SendDisappearing();
@@ -61,28 +56,5 @@ namespace Xamarin.Forms
         public void SendSleep() => OnSleep();
         /// <summary>Host entry point: the app comes back.</summary>
         public void SendResume() => OnResume();
-
-        Page TopPage => ModalPages.Count > 0 ? ModalPages[ModalPages.Count - 1] : _mainPage;
-
-        internal void PushModal(Page page)
-        {
-            if (page == null) throw new ArgumentNullException(nameof(page));
-            var covered = TopPage;
-            ModalPages.Add(page);
-            AddLogicalChild(page);
-            covered?.SendDisappearing();
-            page.SendAppearing();
-        }
-
-        internal Page PopModal()
-        {
-            if (ModalPages.Count == 0) throw new InvalidOperationException("PopModalAsync failed because modal stack is currently empty.");
-            var page = ModalPages[ModalPages.Count - 1];
-            ModalPages.RemoveAt(ModalPages.Count - 1);
-            page.SendDisappearing();
-            RemoveLogicalChild(page);
-            TopPage?.SendAppearing();
-            return page;
-        }
     }
 }

@@ -18,7 +18,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page), null);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Page), default(Thickness));
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(Page), false);
         [Obsolete("Use BackgroundImageSource")]
         public static readonly BindableProperty BackgroundImageProperty = BindableProperty.Create(nameof(BackgroundImage), typeof(string), typeof(Page), null);
 
@@ -36,7 +35,6 @@ namespace Xamarin.Forms
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
         [Obsolete("Use BackgroundImageSource")]
         public string BackgroundImage { get => (string)GetValue(BackgroundImageProperty); set => SetValue(BackgroundImageProperty, value); }
         public IList<ToolbarItem> ToolbarItems => _toolbarItems;
@@ -44,19 +42,11 @@ namespace Xamarin.Forms
         /// <summary>True between SendAppearing and SendDisappearing (the page is on screen).</summary>
         internal bool HasAppeared => _hasAppeared;
 
-        public event EventHandler Appearing;
-        public event EventHandler Disappearing;
-
         protected virtual void OnAppearing() { }
         protected virtual void OnDisappearing() { }
 
         protected virtual bool OnBackButtonPressed()
         {
-            if (Parent is Application app && app.ModalPages.Contains(this))
-            {
-                Navigation.PopModalAsync();
-                return true;
-            }
             return false;
         }
 
@@ -66,7 +56,6 @@ namespace Xamarin.Forms
             if (_hasAppeared) return;
             _hasAppeared = true;
             OnAppearing();
-            Appearing?.Invoke(this, EventArgs.Empty);
             (this as IPageContainer<Page>)?.CurrentPage?.SendAppearing();
         }
 
@@ -77,7 +66,6 @@ namespace Xamarin.Forms
             _hasAppeared = false;
             (this as IPageContainer<Page>)?.CurrentPage?.SendDisappearing();
             OnDisappearing();
-            Disappearing?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Host entry point: the hardware back button. True when the page handled it.</summary>
@@ -88,10 +76,8 @@ namespace Xamarin.Forms
         public Task<bool> DisplayAlert(string title, string message, string accept, string cancel) => new AlertRequest(this, title, message, accept, cancel).Task;
     }
 
-    public class TemplatedPage : Page { }
-
     [ContentProperty("Content")]
-    public class ContentPage : TemplatedPage
+    public class ContentPage : Page
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentPage), null,
             propertyChanged: (b, o, n) => { var c = (Element)b; c.RemoveLogicalChild((Element)o); c.AddLogicalChild((Element)n); });
@@ -129,12 +115,8 @@ namespace Xamarin.Forms
                     old?.SendDisappearing();
                     value?.SendAppearing();
                 }
-                OnCurrentPageChanged();
             }
         }
-
-        public event EventHandler CurrentPageChanged;
-        protected virtual void OnCurrentPageChanged() => CurrentPageChanged?.Invoke(this, EventArgs.Empty);
 
         protected override bool OnBackButtonPressed()
         {
@@ -148,9 +130,7 @@ namespace Xamarin.Forms
     public class NavigationPage : Page, IPageContainer<Page>
     {
         public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(NavigationPage), Color.Default);
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(NavigationPage), Color.Default);
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(Page), true);
-        public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
 
         readonly List<Page> _stack = new List<Page>();
 
@@ -158,7 +138,6 @@ namespace Xamarin.Forms
         public NavigationPage(Page root) { PushPage(root); }
 
         public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
-        public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
         public Page CurrentPage { get { lock (_stack) return _stack.LastOrDefault(); } }
         public Page RootPage { get { lock (_stack) return _stack.FirstOrDefault(); } }
         internal IReadOnlyList<Page> Stack { get { lock (_stack) return _stack.ToArray(); } }
@@ -203,46 +182,6 @@ namespace Xamarin.Forms
             OnPropertyChanged(nameof(CurrentPage));
             if (HasAppeared) CurrentPage?.SendAppearing();
             return Task.FromResult(page);
-        }
-
-        public Task PopToRootAsync() => PopToRootAsync(true);
-        public Task PopToRootAsync(bool animated)
-        {
-            Page[] removed;
-            lock (_stack)
-            {
-                if (_stack.Count <= 1) return Task.CompletedTask;
-                removed = _stack.Skip(1).Reverse().ToArray();
-                _stack.RemoveRange(1, _stack.Count - 1);
-            }
-            if (HasAppeared) removed[0].SendDisappearing();
-            foreach (var p in removed) RemoveLogicalChild(p);
-            OnPropertyChanged(nameof(CurrentPage));
-            if (HasAppeared) CurrentPage?.SendAppearing();
-            return Task.CompletedTask;
-        }
-
-        internal void InsertPageBefore(Page page, Page before)
-        {
-            lock (_stack)
-            {
-                int index = _stack.IndexOf(before);
-                if (index < 0) throw new ArgumentException("before must be a child of the NavigationPage", nameof(before));
-                if (_stack.Contains(page)) throw new ArgumentException("Cannot insert page which is already in the navigation stack");
-                _stack.Insert(index, page);
-            }
-            AddLogicalChild(page);
-        }
-
-        internal void RemovePage(Page page)
-        {
-            if (page == CurrentPage) { PopAsync(); return; }
-            lock (_stack)
-            {
-                if (page == RootPage && _stack.Count == 1) throw new InvalidOperationException("Cannot remove root page when it is also the currently displayed page.");
-                if (!_stack.Remove(page)) throw new ArgumentException("Page to remove must be contained on this Navigation Page");
-            }
-            RemoveLogicalChild(page);
         }
 
         protected override bool OnBackButtonPressed()
