@@ -6,12 +6,6 @@ using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
 {
-    public class ElementEventArgs : EventArgs
-    {
-        public ElementEventArgs(Element element) { Element = element ?? throw new ArgumentNullException(nameof(element)); }
-        public Element Element { get; }
-    }
-
     public abstract class Element : BindableObject
     {
         Element _parent;
@@ -29,7 +23,6 @@ namespace Xamarin.Forms
                 if (_parent == value) return;
                 OnPropertyChanging();
                 _parent = value;
-                OnParentSet();
                 SetInheritedBindingContext(this, value?.BindingContext);
                 OnPropertyChanged();
             }
@@ -41,13 +34,6 @@ namespace Xamarin.Forms
             get { lock (_logicalChildren) return _logicalChildren.ToArray(); }
         }
 
-        public event EventHandler<ElementEventArgs> ChildAdded;
-        public event EventHandler<ElementEventArgs> ChildRemoved;
-
-        protected virtual void OnParentSet() { }
-        protected virtual void OnChildAdded(Element child) => ChildAdded?.Invoke(this, new ElementEventArgs(child));
-        protected virtual void OnChildRemoved(Element child) => ChildRemoved?.Invoke(this, new ElementEventArgs(child));
-
         internal void InsertLogicalChild(int index, Element child)
         {
             if (child == null) return;
@@ -57,17 +43,14 @@ namespace Xamarin.Forms
                 _logicalChildren.Insert(index, child);
             }
             child.Parent = this;
-            OnChildAdded(child);
         }
         internal void AddLogicalChild(Element child) => InsertLogicalChild(-1, child);
 
         internal void RemoveLogicalChild(Element child)
         {
             if (child == null) return;
-            bool removed;
-            lock (_logicalChildren) removed = _logicalChildren.Remove(child);
+            lock (_logicalChildren) _logicalChildren.Remove(child);
             if (child.Parent == this) child.Parent = null;
-            if (removed) OnChildRemoved(child);
         }
 
         /// <summary>Objects that are not logical children but inherit this element's BindingContext (gesture recognizers, toolbar items, image sources).</summary>
@@ -152,7 +135,6 @@ namespace Xamarin.Forms.Internals
     {
         object FindByName(string name);
         void RegisterName(string name, object scopedElement);
-        void UnregisterName(string name);
     }
 
     public class NameScope : INameScope
@@ -172,10 +154,6 @@ namespace Xamarin.Forms.Internals
                 if (_names.ContainsKey(name)) throw new ArgumentException($"An element with the name \"{name}\" already exists in this NameScope", nameof(name));
                 _names[name] = scopedElement;
             }
-        }
-        public void UnregisterName(string name)
-        {
-            lock (_names) _names.Remove(name);
         }
         public static INameScope GetNameScope(BindableObject bindable) => (INameScope)bindable.GetValue(NameScopeProperty);
         public static void SetNameScope(BindableObject bindable, INameScope value)

@@ -9,13 +9,7 @@ namespace Xamarin.Forms
 {
     public class DataTemplate
     {
-        public DataTemplate() { }
         public DataTemplate(Func<object> loadTemplate) { LoadTemplate = loadTemplate ?? throw new ArgumentNullException(nameof(loadTemplate)); }
-        public DataTemplate(Type type)
-        {
-            if (type == null) throw new ArgumentNullException(nameof(type));
-            LoadTemplate = () => Activator.CreateInstance(type);
-        }
         public Func<object> LoadTemplate { get; set; }
         public object CreateContent()
         {
@@ -28,9 +22,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(Cell), true);
         public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
-        public event EventHandler Tapped;
-        protected virtual void OnTapped() => Tapped?.Invoke(this, EventArgs.Empty);
-        internal void SendTapped() => OnTapped();
     }
 
     [ContentProperty("View")]
@@ -55,9 +46,7 @@ namespace Xamarin.Forms
     public class TextCell : Cell
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(TextCell), default(string));
-        public static readonly BindableProperty DetailProperty = BindableProperty.Create(nameof(Detail), typeof(string), typeof(TextCell), default(string));
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-        public string Detail { get => (string)GetValue(DetailProperty); set => SetValue(DetailProperty, value); }
     }
 
     public class ItemTappedEventArgs : EventArgs
@@ -68,46 +57,34 @@ namespace Xamarin.Forms
         public int ItemIndex { get; }
     }
 
-    public class SelectedItemChangedEventArgs : EventArgs
-    {
-        public SelectedItemChangedEventArgs(object selectedItem, int selectedItemIndex) { SelectedItem = selectedItem; SelectedItemIndex = selectedItemIndex; }
-        public object SelectedItem { get; }
-        public int SelectedItemIndex { get; }
-    }
-
     public class ListView : View
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ListView), null,
             propertyChanged: (b, o, n) => ((ListView)b).OnItemsSourceChanged((IEnumerable)o, (IEnumerable)n));
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ListView), null,
             propertyChanged: (b, o, n) => ((ListView)b).RebuildCells());
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(ListView), null, BindingMode.OneWayToSource,
-            propertyChanged: (b, o, n) => ((ListView)b).OnSelectedItemChanged(n));
+        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(ListView), null, BindingMode.OneWayToSource);
         public static readonly BindableProperty HasUnevenRowsProperty = BindableProperty.Create(nameof(HasUnevenRows), typeof(bool), typeof(ListView), false);
-        public static readonly BindableProperty RowHeightProperty = BindableProperty.Create(nameof(RowHeight), typeof(int), typeof(ListView), -1);
         public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
 
         readonly List<Cell> _cells = new List<Cell>();
         readonly List<object> _items = new List<object>();
 
         public ListView() : this(ListViewCachingStrategy.RetainElement) { }
-        public ListView(ListViewCachingStrategy cachingStrategy) { CachingStrategy = cachingStrategy; }
+        public ListView(ListViewCachingStrategy cachingStrategy) { }
 
-        public ListViewCachingStrategy CachingStrategy { get; private set; }
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
-        public int RowHeight { get => (int)GetValue(RowHeightProperty); set => SetValue(RowHeightProperty, value); }
         public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
 
         /// <summary>One cell per item of ItemsSource, in order, created from ItemTemplate with BindingContext = the item (a TextCell showing ToString() without a template).</summary>
         public IReadOnlyList<Cell> Cells { get { lock (_cells) return _cells.ToArray(); } }
 
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
-        public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
 
-        /// <summary>Host entry point: the row at <paramref name="index"/> was tapped. SelectedItem = the item (ItemSelected), then the cell's Tapped, then ItemTapped.</summary>
+        /// <summary>Host entry point: the row at <paramref name="index"/> was tapped. SelectedItem = the item, then ItemTapped.</summary>
         public void NotifyRowTapped(int index)
         {
             Cell cell; object item;
@@ -118,15 +95,7 @@ namespace Xamarin.Forms
             }
             if (!IsEnabled || !cell.IsEnabled) return;
             SelectedItem = item;
-            cell.SendTapped();
             ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
-        }
-
-        void OnSelectedItemChanged(object item)
-        {
-            int index;
-            lock (_cells) index = item == null ? -1 : _items.IndexOf(item);
-            ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(item, index));
         }
 
         void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
