@@ -19,7 +19,6 @@ namespace Xamarin.Forms
             set
             {
                 if (_mainPage == value) return;
-                OnPropertyChanging();
                 var old = _mainPage;
                 if (old != null)
                 {

@@ -9,15 +9,13 @@ namespace Xamarin.Forms
     public sealed class BindableProperty
     {
         public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate void BindingPropertyChangedDelegate<in TPropertyType>(BindableObject bindable, TPropertyType oldValue, TPropertyType newValue);
-        public delegate void BindingPropertyChangingDelegate(BindableObject bindable, object oldValue, object newValue);
         public delegate object CoerceValueDelegate(BindableObject bindable, object value);
         public delegate object CreateDefaultValueDelegate(BindableObject bindable);
         public delegate bool ValidateValueDelegate(BindableObject bindable, object value);
 
         BindableProperty(string propertyName, Type returnType, Type declaringType, object defaultValue, BindingMode defaultBindingMode,
-            ValidateValueDelegate validateValue, BindingPropertyChangedDelegate propertyChanged, BindingPropertyChangingDelegate propertyChanging,
-            CoerceValueDelegate coerceValue, CreateDefaultValueDelegate defaultValueCreator, bool isAttached)
+            ValidateValueDelegate validateValue, BindingPropertyChangedDelegate propertyChanged,
+            CoerceValueDelegate coerceValue, CreateDefaultValueDelegate defaultValueCreator)
         {
             if (propertyName == null) throw new ArgumentNullException(nameof(propertyName));
             if (returnType == null) throw new ArgumentNullException(nameof(returnType));
@@ -28,7 +26,7 @@ namespace Xamarin.Forms
                 throw new ArgumentException($"Default value did not match return type. Property: {returnType} {declaringType?.Name}.{propertyName} Default value type: {defaultValue.GetType().Name}", nameof(defaultValue));
             PropertyName = propertyName; ReturnType = returnType; DeclaringType = declaringType; DefaultValue = defaultValue;
             DefaultBindingMode = defaultBindingMode; ValidateValue = validateValue; PropertyChanged = propertyChanged;
-            PropertyChanging = propertyChanging; CoerceValue = coerceValue; DefaultValueCreator = defaultValueCreator; IsAttached = isAttached;
+            CoerceValue = coerceValue; DefaultValueCreator = defaultValueCreator;
         }
 
         public string PropertyName { get; }
@@ -36,22 +34,20 @@ namespace Xamarin.Forms
         public Type DeclaringType { get; }
         public object DefaultValue { get; }
         public BindingMode DefaultBindingMode { get; }
-        internal bool IsAttached { get; }
         internal ValidateValueDelegate ValidateValue { get; }
         internal BindingPropertyChangedDelegate PropertyChanged { get; }
-        internal BindingPropertyChangingDelegate PropertyChanging { get; }
         internal CoerceValueDelegate CoerceValue { get; }
         internal CreateDefaultValueDelegate DefaultValueCreator { get; }
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
             BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null, BindingPropertyChangedDelegate propertyChanged = null,
-            BindingPropertyChangingDelegate propertyChanging = null, CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator, false);
+            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
+            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, coerceValue, defaultValueCreator);
 
         public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue,
             BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null, BindingPropertyChangedDelegate propertyChanged = null,
-            BindingPropertyChangingDelegate propertyChanging = null, CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator, true);
+            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
+            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, coerceValue, defaultValueCreator);
 
         public override string ToString() => (DeclaringType?.Name ?? "?") + "." + PropertyName;
     }
@@ -72,8 +68,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => b.BindingContextPropertyChanged());
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event PropertyChangingEventHandler PropertyChanging;
-        public event EventHandler BindingContextChanged;
 
         public object BindingContext
         {
@@ -100,8 +94,6 @@ namespace Xamarin.Forms
             var slot = GetSlot(property, property.DefaultValueCreator != null);
             return slot != null ? slot.Value : property.DefaultValue;
         }
-
-        public bool IsSet(BindableProperty property) => GetSlot(property, false)?.IsSet == true;
 
         public void SetValue(BindableProperty property, object value) => SetValueCore(property, value, false, false);
 
@@ -134,8 +126,6 @@ namespace Xamarin.Forms
             slot.Inherited = inherited;
             if (!same)
             {
-                property.PropertyChanging?.Invoke(this, old, value);
-                OnPropertyChanging(property.PropertyName);
                 slot.Value = value;
                 property.PropertyChanged?.Invoke(this, old, value);
                 OnPropertyChanged(property.PropertyName);
@@ -186,13 +176,10 @@ namespace Xamarin.Forms
             OnBindingContextChanged();
         }
 
-        protected virtual void OnBindingContextChanged() => BindingContextChanged?.Invoke(this, EventArgs.Empty);
+        protected virtual void OnBindingContextChanged() { }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
-        protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null)
-            => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
     }
 
     public static class BindableObjectExtensions

@@ -19,12 +19,9 @@ namespace Xamarin.Forms
         internal BindingBase() { }
         public BindingMode Mode { get; set; }
         public string StringFormat { get; set; }
-        public object TargetNullValue { get; set; }
-        public object FallbackValue { get; set; }
 
         internal virtual object GetSourceValue(object value, Type targetPropertyType)
         {
-            if (value == null && TargetNullValue != null) return TargetNullValue;
             if (StringFormat != null && (targetPropertyType == typeof(string) || targetPropertyType == typeof(object)))
                 return string.Format(StringFormat, value);
             return value;
@@ -91,7 +88,7 @@ namespace Xamarin.Forms
             bool resolved = Resolve(source, Path, mode == BindingMode.OneWay || mode == BindingMode.TwoWay ? this : null, out object value, out _, out _);
             object result;
             if (resolved) result = Binding.GetSourceValue(value, _property.ReturnType);
-            else result = Binding.FallbackValue ?? (_property.DefaultValueCreator != null ? _property.DefaultValueCreator(_target) : _property.DefaultValue);
+            else result = _property.DefaultValueCreator != null ? _property.DefaultValueCreator(_target) : _property.DefaultValue;
             _target.SetValueCore(_property, result, true, false);
         }
 
@@ -192,7 +189,7 @@ namespace Xamarin.Forms
         internal static object Evaluate(BindingBase binding, object source, Type targetType)
         {
             var b = binding as Binding;
-            if (!Resolve(b?.Source ?? source, b?.Path, null, out object value, out _, out _)) return binding.FallbackValue;
+            if (!Resolve(b?.Source ?? source, b?.Path, null, out object value, out _, out _)) return null;
             return binding.GetSourceValue(value, targetType);
         }
     }

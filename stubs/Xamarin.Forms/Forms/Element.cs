@@ -21,7 +21,6 @@ namespace Xamarin.Forms
             set
             {
                 if (_parent == value) return;
-                OnPropertyChanging();
                 _parent = value;
                 SetInheritedBindingContext(this, value?.BindingContext);
                 OnPropertyChanged();

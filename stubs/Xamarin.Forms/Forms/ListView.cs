@@ -34,7 +34,6 @@ namespace Xamarin.Forms
             set
             {
                 if (_view == value) return;
-                OnPropertyChanging();
                 RemoveLogicalChild(_view);
                 _view = value;
                 AddLogicalChild(value);

@@ -107,7 +107,6 @@ namespace Xamarin.Forms
                 if (_current == value) return;
                 if (value != null && !_children.Contains(value)) throw new ArgumentException("CurrentPage must be one of the Children", nameof(value));
                 var old = _current;
-                OnPropertyChanging();
                 _current = value;
                 OnPropertyChanged();
                 if (HasAppeared)

@@ -353,7 +353,7 @@ namespace Xamarin.Forms
         public BindingBase ItemDisplayBinding
         {
             get => _itemDisplayBinding;
-            set { if (_itemDisplayBinding == value) return; OnPropertyChanging(); _itemDisplayBinding = value; ResetItems(); OnPropertyChanged(); }
+            set { if (_itemDisplayBinding == value) return; _itemDisplayBinding = value; ResetItems(); OnPropertyChanged(); }
         }
 
         public event EventHandler SelectedIndexChanged;
