@@ -15,10 +15,8 @@ namespace Xamarin.Forms
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Interface | AttributeTargets.Property | AttributeTargets.Parameter | AttributeTargets.Enum | AttributeTargets.Delegate, AllowMultiple = false, Inherited = true)]
     public sealed class TypeConverterAttribute : Attribute
     {
-        public TypeConverterAttribute(Type type) { ConverterTypeName = type.AssemblyQualifiedName; ConverterType = type; }
-        public TypeConverterAttribute(string typeName) { ConverterTypeName = typeName; }
+        public TypeConverterAttribute(Type type) { ConverterTypeName = type.AssemblyQualifiedName; }
         public string ConverterTypeName { get; }
-        internal Type ConverterType { get; }
     }
 
     public class FontSizeConverter : TypeConverter

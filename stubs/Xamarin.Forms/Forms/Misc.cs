@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Forms (misc): Command, Command<T>, DependencyService + DependencyAttribute, ContentPropertyAttribute, ResourceDictionary.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -11,18 +10,11 @@ namespace Xamarin.Forms
     public class Command : ICommand
     {
         readonly Action<object> _execute;
-        readonly Func<object, bool> _canExecute;
 
         public Command(Action<object> execute) { _execute = execute ?? throw new ArgumentNullException(nameof(execute)); }
         public Command(Action execute) : this(o => execute()) { if (execute == null) throw new ArgumentNullException(nameof(execute)); }
-        public Command(Action<object> execute, Func<object, bool> canExecute) : this(execute) { _canExecute = canExecute ?? throw new ArgumentNullException(nameof(canExecute)); }
-        public Command(Action execute, Func<bool> canExecute) : this(o => execute(), o => canExecute())
-        {
-            if (execute == null) throw new ArgumentNullException(nameof(execute));
-            if (canExecute == null) throw new ArgumentNullException(nameof(canExecute));
-        }
 
-        public bool CanExecute(object parameter) => _canExecute == null || _canExecute(parameter);
+        public bool CanExecute(object parameter) => true;
         public void Execute(object parameter) => _execute(parameter);
         public event EventHandler CanExecuteChanged;
     }
@@ -32,12 +24,6 @@ namespace Xamarin.Forms
         public Command(Action<T> execute) : base(o => { if (IsValidParameter(o)) execute((T)o); })
         {
             if (execute == null) throw new ArgumentNullException(nameof(execute));
-        }
-        public Command(Action<T> execute, Func<T, bool> canExecute)
-            : base(o => { if (IsValidParameter(o)) execute((T)o); }, o => IsValidParameter(o) && canExecute((T)o))
-        {
-            if (execute == null) throw new ArgumentNullException(nameof(execute));
-            if (canExecute == null) throw new ArgumentNullException(nameof(canExecute));
         }
         static bool IsValidParameter(object o)
         {
@@ -56,7 +42,7 @@ namespace Xamarin.Forms
         internal Type Implementor { get; }
     }
 
-    /// <summary>Finds implementations registered with Register/RegisterSingleton or declared by [assembly: Dependency(typeof(Impl))] in any loaded assembly.</summary>
+    /// <summary>Finds implementations registered with Register or declared by [assembly: Dependency(typeof(Impl))] in any loaded assembly.</summary>
     public static class DependencyService
     {
         static readonly object s_lock = new object();
@@ -83,21 +69,6 @@ namespace Xamarin.Forms
             lock (s_lock) if (!s_registered.Contains(typeof(T))) s_registered.Add(typeof(T));
         }
 
-        public static void Register<T, TImpl>() where T : class where TImpl : class, T
-        {
-            lock (s_lock)
-            {
-                s_registered.Remove(typeof(TImpl));
-                s_registered.Insert(0, typeof(TImpl));
-                if (s_instances.TryGetValue(typeof(T), out var i) && !(i is TImpl)) s_instances.Remove(typeof(T));
-            }
-        }
-
-        public static void RegisterSingleton<T>(T instance) where T : class
-        {
-            lock (s_lock) s_instances[typeof(T)] = instance;
-        }
-
         static Type ScanAttributes(Type service)
         {
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
@@ -120,7 +91,7 @@ namespace Xamarin.Forms
         public string Name { get; }
     }
 
-    public class ResourceDictionary : IEnumerable<KeyValuePair<string, object>>
+    public class ResourceDictionary
     {
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
@@ -129,19 +100,6 @@ namespace Xamarin.Forms
             if (_values.ContainsKey(key)) throw new ArgumentException($"A resource with the key '{key}' is already present in the ResourceDictionary.");
             _values.Add(key, value);
         }
-        public object this[string index]
-        {
-            get => _values.TryGetValue(index, out var v) ? v : throw new KeyNotFoundException($"The resource '{index}' is not present in the dictionary.");
-            set => _values[index] = value;
-        }
-        public int Count => _values.Count;
-        public IEnumerable<string> Keys => _values.Keys;
-        public IEnumerable<object> Values => _values.Values;
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
         public bool TryGetValue(string key, out object value) => _values.TryGetValue(key, out value);
-        public bool Remove(string key) => _values.Remove(key);
-        public void Clear() => _values.Clear();
-        public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _values.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }
