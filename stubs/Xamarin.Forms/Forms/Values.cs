@@ -35,14 +35,10 @@ namespace Xamarin.Forms
             _isDefault = false;
             R = Clamp(r); G = Clamp(g); B = Clamp(b); A = Clamp(a);
         }
-        public Color(double r, double g, double b) : this(r, g, b, 1) { }
-        public Color(double value) : this(value, value, value, 1) { }
         static double Clamp(double v) => v < 0 ? 0 : v > 1 ? 1 : v;
 
         public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
-        public static Color FromRgb(double r, double g, double b) => new Color(r, g, b, 1);
         public static Color FromRgba(int r, int g, int b, int a) => new Color(r / 255.0, g / 255.0, b / 255.0, a / 255.0);
-        public static Color FromRgba(double r, double g, double b, double a) => new Color(r, g, b, a);
         public static Color FromHex(string hex)
         {
             if (hex == null) return Default;
@@ -90,7 +86,6 @@ namespace Xamarin.Forms
         public Thickness(double horizontalSize, double verticalSize) : this(horizontalSize, verticalSize, horizontalSize, verticalSize) { }
         public Thickness(double left, double top, double right, double bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
-        public static implicit operator Thickness(Size size) => new Thickness(size.Width, size.Height, size.Width, size.Height);
         public override bool Equals(object obj) => obj is Thickness t && t == this;
         public override int GetHashCode() => HashCode.Combine(Left, Top, Right, Bottom);
         public static bool operator ==(Thickness a, Thickness b) => a.Left == b.Left && a.Top == b.Top && a.Right == b.Right && a.Bottom == b.Bottom;
@@ -138,38 +133,16 @@ namespace Xamarin.Forms
         public Point(double x, double y) { X = x; Y = y; }
         public double X { get; set; }
         public double Y { get; set; }
-        public static readonly Point Zero = new Point();
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{{X={0} Y={1}}}", X, Y);
-    }
-
-    public struct Size
-    {
-        public Size(double width, double height) { Width = width; Height = height; }
-        public double Width { get; set; }
-        public double Height { get; set; }
-        public static readonly Size Zero = new Size();
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{{Width={0} Height={1}}}", Width, Height);
     }
 
     public struct Rectangle
     {
         public Rectangle(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
-        public Rectangle(Point loc, Size sz) : this(loc.X, loc.Y, sz.Width, sz.Height) { }
         public double X { get; set; }
         public double Y { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
-        public double Left => X;
-        public double Top => Y;
-        public double Right => X + Width;
-        public double Bottom => Y + Height;
-        public Point Location => new Point(X, Y);
-        public Size Size => new Size(Width, Height);
-        public static readonly Rectangle Zero = new Rectangle();
-        public override bool Equals(object obj) => obj is Rectangle r && r == this;
-        public override int GetHashCode() => HashCode.Combine(X, Y, Width, Height);
-        public static bool operator ==(Rectangle a, Rectangle b) => a.X == b.X && a.Y == b.Y && a.Width == b.Width && a.Height == b.Height;
-        public static bool operator !=(Rectangle a, Rectangle b) => !(a == b);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{{X={0} Y={1} Width={2} Height={3}}}", X, Y, Width, Height);
     }
 
@@ -177,35 +150,20 @@ namespace Xamarin.Forms
     {
         readonly Func<double, double> _easingFunc;
         public Easing(Func<double, double> easingFunc) { _easingFunc = easingFunc ?? throw new ArgumentNullException(nameof(easingFunc)); }
-        public double Ease(double v) => _easingFunc(v);
-        public static implicit operator Easing(Func<double, double> func) => new Easing(func);
 
         public static readonly Easing Linear = new Easing(x => x);
         public static readonly Easing SinOut = new Easing(x => Math.Sin(x * Math.PI * 0.5));
         public static readonly Easing SinIn = new Easing(x => 1.0 - Math.Cos(x * Math.PI * 0.5));
         public static readonly Easing CubicIn = new Easing(x => x * x * x);
         public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1.0, 3.0) + 1.0);
-        public static readonly Easing BounceOut = new Easing(p =>
-        {
-            if (p < 1 / 2.75f) return 7.5625f * p * p;
-            if (p < 2 / 2.75f) { p -= 1.5f / 2.75f; return 7.5625f * p * p + .75f; }
-            if (p < 2.5f / 2.75f) { p -= 2.25f / 2.75f; return 7.5625f * p * p + .9375f; }
-            p -= 2.625f / 2.75f; return 7.5625f * p * p + .984375f;
-        });
     }
 
     public class Keyboard
     {
         readonly string _name;
         internal Keyboard(string name) { _name = name; }
-        public static Keyboard Plain { get; } = new Keyboard("Plain");
         public static Keyboard Default { get; } = new Keyboard("Default");
-        public static Keyboard Text { get; } = new Keyboard("Text");
         public static Keyboard Numeric { get; } = new Keyboard("Numeric");
-        public static Keyboard Email { get; } = new Keyboard("Email");
-        public static Keyboard Telephone { get; } = new Keyboard("Telephone");
-        public static Keyboard Url { get; } = new Keyboard("Url");
-        public static Keyboard Chat { get; } = new Keyboard("Chat");
         public override string ToString() => _name;
     }
 }
