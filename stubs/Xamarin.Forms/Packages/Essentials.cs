@@ -57,10 +57,6 @@ namespace Xamarin.Essentials
 
         // As Essentials does, a null value removes the key.
         public static void Set(string key, string value) => Update(v => { if (value == null) v.Remove(key); else v[key] = value; });
-
-        public static void Remove(string key) => Update(v => v.Remove(key));
-
-        public static void Clear() => Update(v => v.Clear());
     }
 
     public enum NetworkAccess { None, Internet }

@@ -9,10 +9,8 @@ namespace Plugin.InputKit.Shared.Controls
     {
         public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(RadioButtonGroupView), -1,
             BindingMode.TwoWay, propertyChanged: (b, o, n) => ((RadioButtonGroupView)b).Select((int)n));
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(RadioButtonGroupView), null, BindingMode.TwoWay);
 
         public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
-        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
 
         public event EventHandler SelectedItemChanged;
 
@@ -28,7 +26,6 @@ namespace Plugin.InputKit.Shared.Controls
             foreach (var other in Children.OfType<RadioButton>())
                 if (other != button) other.IsChecked = false;
             SelectedIndex = Children.IndexOf(button);
-            SelectedItem = button.Value;
             SelectedItemChanged?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -39,24 +36,19 @@ namespace Plugin.InputKit.Shared.Controls
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(RadioButton), "");
         public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(RadioButton), false,
             BindingMode.TwoWay, propertyChanged: (b, o, n) => ((RadioButton)b).ApplyIsChecked((bool)n));
-        public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(object), typeof(RadioButton));
 
         bool shownChecked; // the visual state
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public bool IsChecked { get => (bool)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
-        public object Value { get => GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
 
-        public event EventHandler Checked;
-
-        // Shows the state; raises Checked (and informs the group) only when the button becomes checked.
+        // Shows the state; informs the group only when the button becomes checked.
         public virtual void ApplyIsChecked(bool isChecked)
         {
             if (shownChecked == isChecked) return;
             shownChecked = isChecked;
             IsChecked = isChecked;
             if (!isChecked) return;
-            Checked?.Invoke(this, EventArgs.Empty);
             (Parent as RadioButtonGroupView)?.OnButtonChecked(this);
         }
     }

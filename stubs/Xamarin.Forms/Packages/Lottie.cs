@@ -13,15 +13,13 @@ namespace Lottie.Forms
         public static readonly BindableProperty LoopProperty = BindableProperty.Create(nameof(Loop), typeof(bool), typeof(AnimationView), false);
         public static readonly BindableProperty AutoPlayProperty = BindableProperty.Create(nameof(AutoPlay), typeof(bool), typeof(AnimationView), false);
         public static readonly BindableProperty SpeedProperty = BindableProperty.Create(nameof(Speed), typeof(float), typeof(AnimationView), 1f);
-        public static readonly BindableProperty IsPlayingProperty = BindableProperty.Create(nameof(IsPlaying), typeof(bool), typeof(AnimationView), false);
 
-        int playId; // a newer Play() or Pause() cancels the pending finish
+        int playId; // a newer Play() cancels the pending finish
 
         public string Animation { get => (string)GetValue(AnimationProperty); set => SetValue(AnimationProperty, value); }
         public bool Loop { get => (bool)GetValue(LoopProperty); set => SetValue(LoopProperty, value); }
         public bool AutoPlay { get => (bool)GetValue(AutoPlayProperty); set => SetValue(AutoPlayProperty, value); }
         public float Speed { get => (float)GetValue(SpeedProperty); set => SetValue(SpeedProperty, value); } // negative plays in reverse
-        public bool IsPlaying { get => (bool)GetValue(IsPlayingProperty); set => SetValue(IsPlayingProperty, value); }
 
         public event EventHandler OnClick;
         public event EventHandler OnFinish;
@@ -29,7 +27,6 @@ namespace Lottie.Forms
         public void Play()
         {
             var id = ++playId;
-            IsPlaying = true;
             if (Loop) return;
             Device.StartTimer(PlayTime, () =>
             {
@@ -38,18 +35,11 @@ namespace Lottie.Forms
             });
         }
 
-        public void Pause()
-        {
-            playId++;
-            IsPlaying = false;
-        }
-
         // Host entry point: a tap on the view (the renderer's Click()).
         public void Click() => OnClick?.Invoke(this, EventArgs.Empty);
 
         public void PlaybackFinished()
         {
-            IsPlaying = false;
             OnFinish?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -65,10 +65,9 @@ namespace Plugin.Media.Abstractions
         public int CompressionQuality { get; set; } = 100;
     }
 
-    public sealed class MediaFile : IDisposable
+    public sealed class MediaFile
     {
         readonly Func<Stream> streamGetter;
-        bool disposed;
 
         public MediaFile(string path, Func<Stream> streamGetter)
         {
@@ -81,10 +80,7 @@ namespace Plugin.Media.Abstractions
         // A fresh readable stream on each call.
         public Stream GetStream()
         {
-            if (disposed) throw new ObjectDisposedException(nameof(MediaFile));
             return streamGetter();
         }
-
-        public void Dispose() => disposed = true;
     }
 }

@@ -30,15 +30,13 @@ namespace Rg.Plugins.Popup.Pages
             set => SetValue(AnimationProperty, value);
         }
 
-        public bool CloseWhenBackgroundIsClicked { get; set; } = true;
-
         internal Task DisappearingTransactionTask;
 
         // Rg's default: a back press closes the popup. Host entry point: the inherited Page.SendBackButtonPressed();
         // false means the host removes the popup (PopupNavigation.Instance.RemovePageAsync).
         protected override bool OnBackButtonPressed() => false;
 
-        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
+        protected virtual bool OnBackgroundClicked() => true;
 
         protected virtual void OnAppearingAnimationBegin() { }
         protected virtual void OnAppearingAnimationEnd() { }
@@ -69,7 +67,7 @@ namespace Rg.Plugins.Popup.Pages
         // Host entry point: a tap outside the popup's content. Returns true when the popup was removed.
         public bool SendBackgroundClick()
         {
-            if (!OnBackgroundClicked() || !CloseWhenBackgroundIsClicked || !PopupNavigation.Instance.PopupStack.Contains(this))
+            if (!OnBackgroundClicked() || !PopupNavigation.Instance.PopupStack.Contains(this))
                 return false;
             PopupNavigation.Instance.RemovePageAsync(this);
             return true;
@@ -84,7 +82,6 @@ namespace Rg.Plugins.Popup.Contracts
         IReadOnlyList<PopupPage> PopupStack { get; }
         Task PushAsync(PopupPage page, bool animate = true);
         Task PopAsync(bool animate = true);
-        Task PopAllAsync(bool animate = true);
         Task RemovePageAsync(PopupPage page, bool animate = true);
     }
 }
@@ -100,9 +97,6 @@ namespace Rg.Plugins.Popup.Services
 
         [Obsolete("Use PopupNavigation.Instance.PopAsync")]
         public static Task PopAsync(bool animate = true) => Instance.PopAsync(animate);
-
-        [Obsolete("Use PopupNavigation.Instance.PopAllAsync")]
-        public static Task PopAllAsync(bool animate = true) => Instance.PopAllAsync(animate);
 
         [Obsolete("Use PopupNavigation.Instance.RemovePageAsync")]
         public static Task RemovePageAsync(PopupPage page, bool animate = true) => Instance.RemovePageAsync(page, animate);
@@ -143,17 +137,6 @@ namespace Rg.Plugins.Popup.Services
                 top = stack[stack.Count - 1];
             }
             return RemovePageAsync(top, animate);
-        }
-
-        public Task PopAllAsync(bool animate = true)
-        {
-            PopupPage[] pages;
-            lock (stack)
-            {
-                if (stack.Count == 0) throw new IndexOutOfRangeException("No Page in PopupStack");
-                pages = stack.ToArray();
-            }
-            return Task.WhenAll(Enumerable.Reverse(pages).Select(p => RemovePageAsync(p, animate)));
         }
 
         public Task RemovePageAsync(PopupPage page, bool animate = true)
