@@ -20,12 +20,9 @@ namespace Xamarin.Forms
         internal readonly ElementCollection<T> InternalChildren;
 
         protected Layout() { InternalChildren = CreateChildren(); }
-        internal virtual ElementCollection<T> CreateChildren() => new ElementCollection<T>(this, v => OnAdded(v), v => OnRemoved(v));
+        internal virtual ElementCollection<T> CreateChildren() => new ElementCollection<T>(this);
 
         public IList<T> Children => InternalChildren;
-
-        protected virtual void OnAdded(T view) { }
-        protected virtual void OnRemoved(T view) { }
     }
 
     public class StackLayout : Layout<View>

@@ -8,22 +8,19 @@ namespace Xamarin.Forms.Xaml
     [Flags]
     public enum XamlCompilationOptions
     {
-        Skip = 1 << 0,
         Compile = 1 << 1,
     }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]
     public sealed class XamlCompilationAttribute : Attribute
     {
-        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) => XamlCompilationOptions = xamlCompilationOptions;
-        public XamlCompilationOptions XamlCompilationOptions { get; set; }
+        public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public sealed class XamlFilePathAttribute : Attribute
     {
-        public XamlFilePathAttribute([CallerFilePath] string filePath = "") => FilePath = filePath;
-        public string FilePath { get; }
+        public XamlFilePathAttribute([CallerFilePath] string filePath = "") { }
     }
 
     public class XamlParseException : Exception
@@ -31,11 +28,6 @@ namespace Xamarin.Forms.Xaml
         public XamlParseException(string message, IXmlLineInfo xmlInfo, Exception innerException = null)
             : base(xmlInfo != null && xmlInfo.HasLineInfo() ? $"Position {xmlInfo.LineNumber}:{xmlInfo.LinePosition}. {message}" : message, innerException)
         {
-            XmlInfo = xmlInfo;
-            UnformattedMessage = message;
         }
-
-        public IXmlLineInfo XmlInfo { get; }
-        internal string UnformattedMessage { get; }
     }
 }
