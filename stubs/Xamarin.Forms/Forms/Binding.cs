@@ -31,25 +31,23 @@ namespace Xamarin.Forms
 
     public class Binding : BindingBase
     {
-        public Binding() { }
-        public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null,
+        public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null,
             string stringFormat = null, object source = null)
         {
-            Path = path; Mode = mode; Converter = converter; ConverterParameter = converterParameter; StringFormat = stringFormat; Source = source;
+            Path = path; Mode = mode; Converter = converter; StringFormat = stringFormat; Source = source;
         }
         public string Path { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public object Source { get; set; }
 
         internal override object GetSourceValue(object value, Type targetPropertyType)
         {
-            if (Converter != null) value = Converter.Convert(value, targetPropertyType, ConverterParameter, CultureInfo.CurrentUICulture);
+            if (Converter != null) value = Converter.Convert(value, targetPropertyType, null, CultureInfo.CurrentUICulture);
             return base.GetSourceValue(value, targetPropertyType);
         }
         internal override object GetTargetValue(object value, Type sourcePropertyType)
         {
-            if (Converter != null) value = Converter.ConvertBack(value, sourcePropertyType, ConverterParameter, CultureInfo.CurrentUICulture);
+            if (Converter != null) value = Converter.ConvertBack(value, sourcePropertyType, null, CultureInfo.CurrentUICulture);
             return value;
         }
     }

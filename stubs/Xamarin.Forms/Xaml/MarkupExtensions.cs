@@ -9,9 +9,7 @@ namespace Xamarin.Forms.Xaml
     public sealed class BindingExtension
     {
         public string Path { get; set; } = ".";
-        public BindingMode Mode { get; set; } = BindingMode.Default;
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public string StringFormat { get; set; }
         public object Source { get; set; }
     }

@@ -344,7 +344,7 @@ namespace Xamarin.Forms.Xaml
 
         void Bind(object obj, Type owner, string prop, bool attached, BindingExtension b, IXmlLineInfo li)
         {
-            var binding = new Binding(b.Path, b.Mode, b.Converter, b.ConverterParameter, b.StringFormat, b.Source);
+            var binding = new Binding(b.Path, converter: b.Converter, stringFormat: b.StringFormat, source: b.Source);
             var pi = attached ? null : FindProperty(owner, prop);
             if (pi != null && typeof(BindingBase).IsAssignableFrom(pi.PropertyType) && pi.SetMethod?.IsPublic == true)
             {   // Picker.ItemDisplayBinding="{Binding X}" takes the binding itself
@@ -401,11 +401,9 @@ namespace Xamarin.Forms.Xaml
                     switch (kv.Key)
                     {
                         case "Path": b.Path = Str(kv.Value); break;
-                        case "Mode": b.Mode = (BindingMode)Enum.Parse(typeof(BindingMode), Str(kv.Value), true); break;
                         case "Converter":
                             b.Converter = Val(kv.Value) as IValueConverter ?? throw Err(li, "{Binding} Converter is not an IValueConverter");
                             break;
-                        case "ConverterParameter": b.ConverterParameter = Val(kv.Value); break;
                         case "StringFormat": b.StringFormat = Str(kv.Value); break;
                         case "Source": b.Source = Val(kv.Value); break;
                         default: throw Err(li, $"{{Binding}}: unknown property {kv.Key}");
