@@ -83,7 +83,6 @@ namespace Xamarin.Forms
         public double Right { get; set; }
         public double Bottom { get; set; }
         public Thickness(double uniformSize) : this(uniformSize, uniformSize, uniformSize, uniformSize) { }
-        public Thickness(double horizontalSize, double verticalSize) : this(horizontalSize, verticalSize, horizontalSize, verticalSize) { }
         public Thickness(double left, double top, double right, double bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
         public override bool Equals(object obj) => obj is Thickness t && t == this;
@@ -109,7 +108,6 @@ namespace Xamarin.Forms
         public override string ToString() => Alignment + (Expands ? "AndExpand" : "");
     }
 
-    [TypeConverter(typeof(GridLengthTypeConverter))]
     public struct GridLength
     {
         public static readonly GridLength Auto = new GridLength(1, GridUnitType.Auto);

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
@@ -15,18 +14,6 @@ namespace Xamarin.Forms.Xaml
 {
     public static class Extensions
     {
-        // Real XF finds the XAML by [XamlResourceId]; here: an embedded resource named "*.<TypeName>.xaml".
-        public static TXaml LoadFromXaml<TXaml>(this TXaml view, Type callingType)
-        {
-            var asm = callingType.Assembly;
-            var res = asm.GetManifestResourceNames().FirstOrDefault(n =>
-                n == callingType.Name + ".xaml" || n.EndsWith("." + callingType.Name + ".xaml", StringComparison.Ordinal));
-            if (res == null)
-                throw new XamlParseException($"No embedded XAML resource found for {callingType.FullName}", null);
-            using (var reader = new StreamReader(asm.GetManifestResourceStream(res)))
-                return view.LoadFromXaml(reader.ReadToEnd());
-        }
-
         public static TXaml LoadFromXaml<TXaml>(this TXaml view, string xaml)
         {
             new XamlLoader(view, xaml).Load();
@@ -306,8 +293,7 @@ namespace Xamarin.Forms.Xaml
             else if (a.Name.NamespaceName.Length != 0)
                 throw Err(a, $"unknown attribute {a.Name} on {el.Name.LocalName}");
 
-            if (value.StartsWith("{}", StringComparison.Ordinal)) value = value.Substring(2);
-            else if (value.StartsWith("{", StringComparison.Ordinal))
+            if (value.StartsWith("{", StringComparison.Ordinal))
             {
                 var me = Evaluate(MarkupNode.Parse(value), el, a, scope, anc);
                 if (me is BindingExtension b)
@@ -493,7 +479,6 @@ namespace Xamarin.Forms.Xaml
                 {
                     var p = Numbers(v);
                     if (p.Length == 1) return new Thickness(p[0]);
-                    if (p.Length == 2) return new Thickness(p[0], p[1]);
                     if (p.Length == 4) return new Thickness(p[0], p[1], p[2], p[3]);
                 }
                 if (t == typeof(GridLength))
@@ -508,16 +493,11 @@ namespace Xamarin.Forms.Xaml
                     var p = Numbers(v);
                     if (p.Length == 4) return new Rectangle(p[0], p[1], p[2], p[3]);
                 }
-                if (t == typeof(Color) && v.StartsWith("#", StringComparison.Ordinal)) return Color.FromHex(v);
                 if (typeof(ImageSource).IsAssignableFrom(t))
                 {
                     ImageSource src = ImageSource.FromFile(v);
                     if (t.IsInstanceOfType(src)) return src;
                 }
-                if (typeof(WebViewSource).IsAssignableFrom(t) && t.IsAssignableFrom(typeof(UrlWebViewSource)))
-                    return new UrlWebViewSource { Url = v };
-                conv = ConverterFrom(t);
-                if (conv != null) return conv(s);
                 // Named static members of the type itself: Color.White, LayoutOptions.Center, Easing.SinOut, Keyboard.Numeric
                 var f = t.GetField(v, BindingFlags.Public | BindingFlags.Static);
                 if (f != null && t.IsAssignableFrom(f.FieldType)) return f.GetValue(null);
