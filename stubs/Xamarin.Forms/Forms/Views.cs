@@ -25,13 +25,6 @@ namespace Xamarin.Forms
     }
     public class CheckedChangedEventArgs : EventArgs
     {
-        public CheckedChangedEventArgs(bool value) { Value = value; }
-        public bool Value { get; }
-    }
-    public class TappedEventArgs : EventArgs
-    {
-        public TappedEventArgs(object parameter) { Parameter = parameter; }
-        public object Parameter { get; }
     }
 
     public class NavigableElement : Element
@@ -151,14 +144,11 @@ namespace Xamarin.Forms
         [Obsolete] public Action<View, object> TappedCallback { get; set; }
         [Obsolete] public object TappedCallbackParameter { get; set; }
 
-        public event EventHandler Tapped;
-
         /// <summary>Host entry point: the user tapped <paramref name="sender"/> (the view this recognizer is attached to).</summary>
         public void SendTapped(View sender)
         {
             var cmd = Command;
             if (cmd != null && cmd.CanExecute(CommandParameter)) cmd.Execute(CommandParameter);
-            Tapped?.Invoke(sender, new TappedEventArgs(CommandParameter));
             TappedCallback?.Invoke(sender, TappedCallbackParameter);
         }
     }
