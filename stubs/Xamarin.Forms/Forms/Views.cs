@@ -404,7 +404,6 @@ namespace Xamarin.Forms
         public string File { get => (string)GetValue(FileProperty); set => SetValue(FileProperty, value); }
         public override string ToString() => "File: " + File;
         public static implicit operator FileImageSource(string file) => file == null ? null : (FileImageSource)FromFile(file);
-        public static implicit operator string(FileImageSource file) => file?.File;
     }
 
     public class StreamImageSource : ImageSource
