@@ -9,7 +9,6 @@ namespace Xamarin.Forms
     {
         IReadOnlyList<Page> NavigationStack { get; }
         Task<Page> PopAsync();
-        Task<Page> PopAsync(bool animated);
         Task PushAsync(Page page);
         Task PushAsync(Page page, bool animated);
     }

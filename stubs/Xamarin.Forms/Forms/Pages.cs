@@ -131,7 +131,6 @@ namespace Xamarin.Forms
 
         readonly List<Page> _stack = new List<Page>();
 
-        public NavigationPage() { }
         public NavigationPage(Page root) { PushPage(root); }
 
         public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
@@ -149,7 +148,6 @@ namespace Xamarin.Forms
             OnPropertyChanged(nameof(CurrentPage));
         }
 
-        public Task PushAsync(Page page) => PushAsync(page, true);
         public Task PushAsync(Page page, bool animated)
         {
             if (page == null) throw new ArgumentNullException(nameof(page));
