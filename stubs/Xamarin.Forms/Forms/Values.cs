@@ -128,7 +128,6 @@ namespace Xamarin.Forms
 
     public struct Point
     {
-        public Point(double x, double y) { X = x; Y = y; }
         public double X { get; set; }
         public double Y { get; set; }
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{{X={0} Y={1}}}", X, Y);

@@ -128,9 +128,7 @@ namespace Xamarin.Forms
 
     public interface IGestureRecognizer : INotifyPropertyChanged { }
 
-    public class GestureRecognizer : Element, IGestureRecognizer { }
-
-    public sealed class TapGestureRecognizer : GestureRecognizer
+    public sealed class TapGestureRecognizer : Element, IGestureRecognizer
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(TapGestureRecognizer), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TapGestureRecognizer), null);
