@@ -14,12 +14,6 @@ namespace Xamarin.Forms.Xaml
         public object Source { get; set; }
     }
 
-    [ContentProperty("Key")]
-    public sealed class StaticResourceExtension
-    {
-        public string Key { get; set; }
-    }
-
     [ContentProperty("Name")]
     public sealed class ReferenceExtension
     {
