@@ -161,11 +161,6 @@ namespace Xamarin.Forms
             bindable.SetValueCore(BindingContextProperty, value, false, true);
         }
 
-        internal bool HasExplicitBindingContext
-        {
-            get { var s = GetSlot(BindingContextProperty, false); return s != null && s.IsSet && !s.Inherited; }
-        }
-
         void BindingContextPropertyChanged()
         {
             List<BindingExpression> expressions = new List<BindingExpression>();
