@@ -16,7 +16,7 @@ namespace Xamarin.Forms
 
         public bool CanExecute(object parameter) => true;
         public void Execute(object parameter) => _execute(parameter);
-        public event EventHandler CanExecuteChanged;
+        public event EventHandler CanExecuteChanged { add { } remove { } }
     }
 
     public sealed class Command<T> : Command
