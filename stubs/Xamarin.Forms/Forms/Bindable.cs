@@ -9,15 +9,13 @@ namespace Xamarin.Forms
     public sealed class BindableProperty
     {
         public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
-        public delegate void BindingPropertyChangedDelegate<in TPropertyType>(BindableObject bindable, TPropertyType oldValue, TPropertyType newValue);
-        public delegate void BindingPropertyChangingDelegate(BindableObject bindable, object oldValue, object newValue);
         public delegate object CoerceValueDelegate(BindableObject bindable, object value);
         public delegate object CreateDefaultValueDelegate(BindableObject bindable);
         public delegate bool ValidateValueDelegate(BindableObject bindable, object value);
 
         BindableProperty(string propertyName, Type returnType, Type declaringType, object defaultValue, BindingMode defaultBindingMode,
-            ValidateValueDelegate validateValue, BindingPropertyChangedDelegate propertyChanged, BindingPropertyChangingDelegate propertyChanging,
-            CoerceValueDelegate coerceValue, CreateDefaultValueDelegate defaultValueCreator, bool isAttached)
+            ValidateValueDelegate validateValue, BindingPropertyChangedDelegate propertyChanged,
+            CoerceValueDelegate coerceValue, CreateDefaultValueDelegate defaultValueCreator)
         {
             if (propertyName == null) throw new ArgumentNullException(nameof(propertyName));
             if (returnType == null) throw new ArgumentNullException(nameof(returnType));
@@ -28,7 +26,7 @@ namespace Xamarin.Forms
                 throw new ArgumentException($"Default value did not match return type. Property: {returnType} {declaringType?.Name}.{propertyName} Default value type: {defaultValue.GetType().Name}", nameof(defaultValue));
             PropertyName = propertyName; ReturnType = returnType; DeclaringType = declaringType; DefaultValue = defaultValue;
             DefaultBindingMode = defaultBindingMode; ValidateValue = validateValue; PropertyChanged = propertyChanged;
-            PropertyChanging = propertyChanging; CoerceValue = coerceValue; DefaultValueCreator = defaultValueCreator; IsAttached = isAttached;
+            CoerceValue = coerceValue; DefaultValueCreator = defaultValueCreator;
         }
 
         public string PropertyName { get; }
@@ -36,23 +34,20 @@ namespace Xamarin.Forms
         public Type DeclaringType { get; }
         public object DefaultValue { get; }
         public BindingMode DefaultBindingMode { get; }
-        public bool IsReadOnly => false;
-        internal bool IsAttached { get; }
         internal ValidateValueDelegate ValidateValue { get; }
         internal BindingPropertyChangedDelegate PropertyChanged { get; }
-        internal BindingPropertyChangingDelegate PropertyChanging { get; }
         internal CoerceValueDelegate CoerceValue { get; }
         internal CreateDefaultValueDelegate DefaultValueCreator { get; }
 
         public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
             BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null, BindingPropertyChangedDelegate propertyChanged = null,
-            BindingPropertyChangingDelegate propertyChanging = null, CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator, false);
+            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
+            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, coerceValue, defaultValueCreator);
 
         public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue,
             BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null, BindingPropertyChangedDelegate propertyChanged = null,
-            BindingPropertyChangingDelegate propertyChanging = null, CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator, true);
+            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
+            => new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, coerceValue, defaultValueCreator);
 
         public override string ToString() => (DeclaringType?.Name ?? "?") + "." + PropertyName;
     }
@@ -73,8 +68,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => b.BindingContextPropertyChanged());
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event PropertyChangingEventHandler PropertyChanging;
-        public event EventHandler BindingContextChanged;
 
         public object BindingContext
         {
@@ -102,8 +95,6 @@ namespace Xamarin.Forms
             return slot != null ? slot.Value : property.DefaultValue;
         }
 
-        public bool IsSet(BindableProperty property) => GetSlot(property, false)?.IsSet == true;
-
         public void SetValue(BindableProperty property, object value) => SetValueCore(property, value, false, false);
 
         /// <summary>Sets a value; fromBinding = the binding engine sets it (keeps the binding, no push back).</summary>
@@ -124,7 +115,7 @@ namespace Xamarin.Forms
 
             var slot = GetSlot(property, true);
             var binding = slot.Binding;
-            if (!fromBinding && !inherited && binding != null && (binding.Mode == BindingMode.OneWay || binding.Mode == BindingMode.OneTime))
+            if (!fromBinding && !inherited && binding != null && binding.Mode == BindingMode.OneWay)
             {
                 RemoveBinding(property);
                 binding = null;
@@ -135,33 +126,12 @@ namespace Xamarin.Forms
             slot.Inherited = inherited;
             if (!same)
             {
-                property.PropertyChanging?.Invoke(this, old, value);
-                OnPropertyChanging(property.PropertyName);
                 slot.Value = value;
                 property.PropertyChanged?.Invoke(this, old, value);
                 OnPropertyChanged(property.PropertyName);
             }
             if (!same && !fromBinding && binding != null && (binding.Mode == BindingMode.TwoWay || binding.Mode == BindingMode.OneWayToSource))
                 binding.PushToSource();
-        }
-
-        public void ClearValue(BindableProperty property)
-        {
-            var slot = GetSlot(property, false);
-            if (slot == null || !slot.IsSet) return;
-            var old = slot.Value;
-            var def = property.DefaultValueCreator != null ? property.DefaultValueCreator(this) : property.DefaultValue;
-            slot.IsSet = false;
-            slot.Inherited = false;
-            if (!Equals(old, def))
-            {
-                property.PropertyChanging?.Invoke(this, old, def);
-                OnPropertyChanging(property.PropertyName);
-                slot.Value = def;
-                property.PropertyChanged?.Invoke(this, old, def);
-                OnPropertyChanged(property.PropertyName);
-            }
-            else slot.Value = def;
         }
 
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
@@ -191,11 +161,6 @@ namespace Xamarin.Forms
             bindable.SetValueCore(BindingContextProperty, value, false, true);
         }
 
-        internal bool HasExplicitBindingContext
-        {
-            get { var s = GetSlot(BindingContextProperty, false); return s != null && s.IsSet && !s.Inherited; }
-        }
-
         void BindingContextPropertyChanged()
         {
             List<BindingExpression> expressions = new List<BindingExpression>();
@@ -206,22 +171,10 @@ namespace Xamarin.Forms
             OnBindingContextChanged();
         }
 
-        protected void ApplyBindings()
-        {
-            List<BindingExpression> expressions = new List<BindingExpression>();
-            lock (_slots)
-                foreach (var s in _slots.Values)
-                    if (s.Binding != null) expressions.Add(s.Binding);
-            foreach (var e in expressions) e.Apply();
-        }
-
-        protected virtual void OnBindingContextChanged() => BindingContextChanged?.Invoke(this, EventArgs.Empty);
+        protected virtual void OnBindingContextChanged() { }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
-        protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null)
-            => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
     }
 
     public static class BindableObjectExtensions

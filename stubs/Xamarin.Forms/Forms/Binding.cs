@@ -19,12 +19,9 @@ namespace Xamarin.Forms
         internal BindingBase() { }
         public BindingMode Mode { get; set; }
         public string StringFormat { get; set; }
-        public object TargetNullValue { get; set; }
-        public object FallbackValue { get; set; }
 
         internal virtual object GetSourceValue(object value, Type targetPropertyType)
         {
-            if (value == null && TargetNullValue != null) return TargetNullValue;
             if (StringFormat != null && (targetPropertyType == typeof(string) || targetPropertyType == typeof(object)))
                 return string.Format(StringFormat, value);
             return value;
@@ -34,26 +31,23 @@ namespace Xamarin.Forms
 
     public class Binding : BindingBase
     {
-        public const string SelfPath = ".";
-        public Binding() { }
-        public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null,
+        public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null,
             string stringFormat = null, object source = null)
         {
-            Path = path; Mode = mode; Converter = converter; ConverterParameter = converterParameter; StringFormat = stringFormat; Source = source;
+            Path = path; Mode = mode; Converter = converter; StringFormat = stringFormat; Source = source;
         }
         public string Path { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public object Source { get; set; }
 
         internal override object GetSourceValue(object value, Type targetPropertyType)
         {
-            if (Converter != null) value = Converter.Convert(value, targetPropertyType, ConverterParameter, CultureInfo.CurrentUICulture);
+            if (Converter != null) value = Converter.Convert(value, targetPropertyType, null, CultureInfo.CurrentUICulture);
             return base.GetSourceValue(value, targetPropertyType);
         }
         internal override object GetTargetValue(object value, Type sourcePropertyType)
         {
-            if (Converter != null) value = Converter.ConvertBack(value, sourcePropertyType, ConverterParameter, CultureInfo.CurrentUICulture);
+            if (Converter != null) value = Converter.ConvertBack(value, sourcePropertyType, null, CultureInfo.CurrentUICulture);
             return value;
         }
     }
@@ -92,7 +86,7 @@ namespace Xamarin.Forms
             bool resolved = Resolve(source, Path, mode == BindingMode.OneWay || mode == BindingMode.TwoWay ? this : null, out object value, out _, out _);
             object result;
             if (resolved) result = Binding.GetSourceValue(value, _property.ReturnType);
-            else result = Binding.FallbackValue ?? (_property.DefaultValueCreator != null ? _property.DefaultValueCreator(_target) : _property.DefaultValue);
+            else result = _property.DefaultValueCreator != null ? _property.DefaultValueCreator(_target) : _property.DefaultValue;
             _target.SetValueCore(_property, result, true, false);
         }
 
@@ -193,7 +187,7 @@ namespace Xamarin.Forms
         internal static object Evaluate(BindingBase binding, object source, Type targetType)
         {
             var b = binding as Binding;
-            if (!Resolve(b?.Source ?? source, b?.Path, null, out object value, out _, out _)) return binding.FallbackValue;
+            if (!Resolve(b?.Source ?? source, b?.Path, null, out object value, out _, out _)) return null;
             return binding.GetSourceValue(value, targetType);
         }
     }

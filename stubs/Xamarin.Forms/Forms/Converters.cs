@@ -9,17 +9,14 @@ namespace Xamarin.Forms
 {
     public abstract class TypeConverter
     {
-        public virtual bool CanConvertFrom(Type sourceType) => sourceType == typeof(string);
         public virtual object ConvertFromInvariantString(string value) => throw new NotSupportedException(GetType().Name + " cannot convert \"" + value + "\"");
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Interface | AttributeTargets.Property | AttributeTargets.Parameter | AttributeTargets.Enum | AttributeTargets.Delegate, AllowMultiple = false, Inherited = true)]
     public sealed class TypeConverterAttribute : Attribute
     {
-        public TypeConverterAttribute(Type type) { ConverterTypeName = type.AssemblyQualifiedName; ConverterType = type; }
-        public TypeConverterAttribute(string typeName) { ConverterTypeName = typeName; }
+        public TypeConverterAttribute(Type type) { ConverterTypeName = type.AssemblyQualifiedName; }
         public string ConverterTypeName { get; }
-        internal Type ConverterType { get; }
     }
 
     public class FontSizeConverter : TypeConverter

@@ -12,12 +12,6 @@ using System.Windows.Input;
 
 namespace Xamarin.Forms
 {
-    public class FocusEventArgs : EventArgs
-    {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused) { VisualElement = visualElement; IsFocused = isFocused; }
-        public VisualElement VisualElement { get; }
-        public bool IsFocused { get; }
-    }
     public class TextChangedEventArgs : EventArgs
     {
         public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
@@ -31,13 +25,6 @@ namespace Xamarin.Forms
     }
     public class CheckedChangedEventArgs : EventArgs
     {
-        public CheckedChangedEventArgs(bool value) { Value = value; }
-        public bool Value { get; }
-    }
-    public class TappedEventArgs : EventArgs
-    {
-        public TappedEventArgs(object parameter) { Parameter = parameter; }
-        public object Parameter { get; }
     }
 
     public class NavigableElement : Element
@@ -58,14 +45,9 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty ScaleXProperty = BindableProperty.Create(nameof(ScaleX), typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty ScaleYProperty = BindableProperty.Create(nameof(ScaleY), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty RotationProperty = BindableProperty.Create(nameof(Rotation), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1d);
-        public static readonly BindableProperty XProperty = BindableProperty.Create(nameof(X), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty YProperty = BindableProperty.Create(nameof(Y), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty WidthProperty = BindableProperty.Create(nameof(Width), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty HeightProperty = BindableProperty.Create(nameof(Height), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty IsFocusedProperty = BindableProperty.Create(nameof(IsFocused), typeof(bool), typeof(VisualElement), false);
@@ -76,17 +58,11 @@ namespace Xamarin.Forms
         public double Scale { get => (double)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
         public double ScaleX { get => (double)GetValue(ScaleXProperty); set => SetValue(ScaleXProperty, value); }
         public double ScaleY { get => (double)GetValue(ScaleYProperty); set => SetValue(ScaleYProperty, value); }
-        public double Rotation { get => (double)GetValue(RotationProperty); set => SetValue(RotationProperty, value); }
-        public double TranslationX { get => (double)GetValue(TranslationXProperty); set => SetValue(TranslationXProperty, value); }
-        public double TranslationY { get => (double)GetValue(TranslationYProperty); set => SetValue(TranslationYProperty, value); }
         public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
         public double WidthRequest { get => (double)GetValue(WidthRequestProperty); set => SetValue(WidthRequestProperty, value); }
         public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
-        public double X => (double)GetValue(XProperty);
-        public double Y => (double)GetValue(YProperty);
         public double Width => (double)GetValue(WidthProperty);
         public double Height => (double)GetValue(HeightProperty);
-        public Rectangle Bounds => new Rectangle(X, Y, Width, Height);
         public bool IsFocused => (bool)GetValue(IsFocusedProperty);
 
         public ResourceDictionary Resources
@@ -96,25 +72,18 @@ namespace Xamarin.Forms
         }
 
         public event EventHandler SizeChanged;
-        public event EventHandler<FocusEventArgs> Focused;
-        public event EventHandler<FocusEventArgs> Unfocused;
 
         /// <summary>Gives the element its bounds (the host plays the platform's layout pass); raises SizeChanged when the size changes.</summary>
         public void Layout(Rectangle bounds)
         {
             bool sizeChanged = bounds.Width != Width || bounds.Height != Height;
-            SetValueCore(XProperty, bounds.X, true, false);
-            SetValueCore(YProperty, bounds.Y, true, false);
             SetValueCore(WidthProperty, bounds.Width, true, false);
             SetValueCore(HeightProperty, bounds.Height, true, false);
             if (sizeChanged)
             {
-                OnSizeAllocated(bounds.Width, bounds.Height);
                 SizeChanged?.Invoke(this, EventArgs.Empty);
             }
         }
-
-        protected virtual void OnSizeAllocated(double width, double height) { }
 
         /// <summary>Headless focus: always succeeds; the previously focused element is unfocused.</summary>
         public bool Focus()
@@ -123,7 +92,6 @@ namespace Xamarin.Forms
             if (s_focused.TryGetTarget(out var previous) && previous != null && previous != this) previous.Unfocus();
             s_focused = new WeakReference<VisualElement>(this);
             SetValueCore(IsFocusedProperty, true, true, false);
-            Focused?.Invoke(this, new FocusEventArgs(this, true));
             return true;
         }
 
@@ -132,11 +100,7 @@ namespace Xamarin.Forms
             if (!IsFocused) return;
             SetValueCore(IsFocusedProperty, false, true, false);
             if (s_focused.TryGetTarget(out var f) && f == this) s_focused = new WeakReference<VisualElement>(null);
-            Unfocused?.Invoke(this, new FocusEventArgs(this, false));
         }
-
-        public void BatchBegin() { }
-        public void BatchCommit() { }
     }
 
     public class View : VisualElement
@@ -164,34 +128,25 @@ namespace Xamarin.Forms
 
     public interface IGestureRecognizer : INotifyPropertyChanged { }
 
-    public class GestureRecognizer : Element, IGestureRecognizer { }
-
-    public sealed class TapGestureRecognizer : GestureRecognizer
+    public sealed class TapGestureRecognizer : Element, IGestureRecognizer
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(TapGestureRecognizer), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TapGestureRecognizer), null);
-        public static readonly BindableProperty NumberOfTapsRequiredProperty = BindableProperty.Create(nameof(NumberOfTapsRequired), typeof(int), typeof(TapGestureRecognizer), 1);
 
         public TapGestureRecognizer() { }
         [Obsolete("Deprecated: use Command or Tapped")]
         public TapGestureRecognizer(Action<View, object> tappedCallback) { TappedCallback = tappedCallback ?? throw new ArgumentNullException(nameof(tappedCallback)); }
-        [Obsolete("Deprecated: use Command or Tapped")]
-        public TapGestureRecognizer(Action<View> tappedCallback) : this((v, o) => tappedCallback(v)) { }
 
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public int NumberOfTapsRequired { get => (int)GetValue(NumberOfTapsRequiredProperty); set => SetValue(NumberOfTapsRequiredProperty, value); }
         [Obsolete] public Action<View, object> TappedCallback { get; set; }
         [Obsolete] public object TappedCallbackParameter { get; set; }
-
-        public event EventHandler Tapped;
 
         /// <summary>Host entry point: the user tapped <paramref name="sender"/> (the view this recognizer is attached to).</summary>
         public void SendTapped(View sender)
         {
             var cmd = Command;
             if (cmd != null && cmd.CanExecute(CommandParameter)) cmd.Execute(CommandParameter);
-            Tapped?.Invoke(sender, new TappedEventArgs(CommandParameter));
             TappedCallback?.Invoke(sender, TappedCallbackParameter);
         }
     }
@@ -204,8 +159,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Label), Device.DefaultFontSize);
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
-        [Obsolete("Use HorizontalTextAlignmentProperty")] public static readonly BindableProperty XAlignProperty = HorizontalTextAlignmentProperty;
-        [Obsolete("Use VerticalTextAlignmentProperty")] public static readonly BindableProperty YAlignProperty = VerticalTextAlignmentProperty;
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Label), default(Thickness));
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
@@ -215,7 +168,6 @@ namespace Xamarin.Forms
         public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
         public TextAlignment VerticalTextAlignment { get => (TextAlignment)GetValue(VerticalTextAlignmentProperty); set => SetValue(VerticalTextAlignmentProperty, value); }
         [Obsolete("Use HorizontalTextAlignment")] public TextAlignment XAlign { get => HorizontalTextAlignment; set => HorizontalTextAlignment = value; }
-        [Obsolete("Use VerticalTextAlignment")] public TextAlignment YAlign { get => VerticalTextAlignment; set => VerticalTextAlignment = value; }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
     }
 
@@ -250,7 +202,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ReturnCommandProperty = BindableProperty.Create(nameof(ReturnCommand), typeof(ICommand), typeof(Entry), null);
         public static readonly BindableProperty ReturnCommandParameterProperty = BindableProperty.Create(nameof(ReturnCommandParameter), typeof(object), typeof(Entry), null);
         public static readonly BindableProperty CursorPositionProperty = BindableProperty.Create(nameof(CursorPosition), typeof(int), typeof(Entry), 0);
-        public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Start);
 
         [TypeConverter(typeof(FontSizeConverter))]
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
@@ -259,7 +210,6 @@ namespace Xamarin.Forms
         public ICommand ReturnCommand { get => (ICommand)GetValue(ReturnCommandProperty); set => SetValue(ReturnCommandProperty, value); }
         public object ReturnCommandParameter { get => GetValue(ReturnCommandParameterProperty); set => SetValue(ReturnCommandParameterProperty, value); }
         public int CursorPosition { get => (int)GetValue(CursorPositionProperty); set => SetValue(CursorPositionProperty, value); }
-        public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
 
         public event EventHandler Completed;
 
@@ -275,12 +225,6 @@ namespace Xamarin.Forms
 
     public class Editor : InputView
     {
-        public new static readonly BindableProperty TextProperty = InputView.TextProperty;
-        public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Editor), Device.DefaultFontSize);
-
-        [TypeConverter(typeof(FontSizeConverter))]
-        public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-
         public event EventHandler Completed;
 
         /// <summary>Host entry point: editing finished (the editor lost focus).</summary>
@@ -296,17 +240,12 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Button), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Button), Device.DefaultFontSize);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Button), default(Thickness));
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(Button), null);
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(Button), null);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         [TypeConverter(typeof(FontSizeConverter))]
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-        public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public bool IsPressed { get; private set; }
 
         public event EventHandler Clicked;
         public event EventHandler Pressed;
@@ -316,20 +255,16 @@ namespace Xamarin.Forms
         public void SendClicked()
         {
             if (!IsEnabled) return;
-            var cmd = Command;
-            if (cmd != null && cmd.CanExecute(CommandParameter)) cmd.Execute(CommandParameter);
             Clicked?.Invoke(this, EventArgs.Empty);
         }
         public void SendPressed()
         {
             if (!IsEnabled) return;
-            IsPressed = true;
             Pressed?.Invoke(this, EventArgs.Empty);
         }
         public void SendReleased()
         {
             if (!IsEnabled) return;
-            IsPressed = false;
             Released?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -345,19 +280,14 @@ namespace Xamarin.Forms
 
     public class CheckBox : View
     {
-        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((CheckBox)b).CheckedChanged?.Invoke(b, new CheckedChangedEventArgs((bool)n)));
-        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(CheckBox), Color.Default);
+        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay);
 
         public bool IsChecked { get => (bool)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
-        public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
-        public event EventHandler<CheckedChangedEventArgs> CheckedChanged;
     }
 
     public class Picker : View
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Picker), default(string));
-        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Picker), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Picker), Device.DefaultFontSize);
         public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(Picker), -1, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((Picker)b).OnSelectedIndexChanged(),
@@ -382,7 +312,6 @@ namespace Xamarin.Forms
         }
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
-        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         [TypeConverter(typeof(FontSizeConverter))]
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
         public IList<string> Items => _items;
@@ -394,7 +323,7 @@ namespace Xamarin.Forms
         public BindingBase ItemDisplayBinding
         {
             get => _itemDisplayBinding;
-            set { if (_itemDisplayBinding == value) return; OnPropertyChanging(); _itemDisplayBinding = value; ResetItems(); OnPropertyChanged(); }
+            set { if (_itemDisplayBinding == value) return; _itemDisplayBinding = value; ResetItems(); OnPropertyChanged(); }
         }
 
         public event EventHandler SelectedIndexChanged;
@@ -462,7 +391,6 @@ namespace Xamarin.Forms
     public abstract class ImageSource : Element
     {
         protected ImageSource() { }
-        public virtual bool IsEmpty => false;
         public static ImageSource FromFile(string file) => new FileImageSource { File = file };
         public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Stream = token => Task.Run(stream, token) };
         public static implicit operator ImageSource(string source) => source == null ? null : FromFile(source);
@@ -472,17 +400,14 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty FileProperty = BindableProperty.Create(nameof(File), typeof(string), typeof(FileImageSource), default(string));
         public string File { get => (string)GetValue(FileProperty); set => SetValue(FileProperty, value); }
-        public override bool IsEmpty => string.IsNullOrEmpty(File);
         public override string ToString() => "File: " + File;
         public static implicit operator FileImageSource(string file) => file == null ? null : (FileImageSource)FromFile(file);
-        public static implicit operator string(FileImageSource file) => file?.File;
     }
 
     public class StreamImageSource : ImageSource
     {
         public static readonly BindableProperty StreamProperty = BindableProperty.Create(nameof(Stream), typeof(Func<CancellationToken, Task<Stream>>), typeof(StreamImageSource), null);
         public virtual Func<CancellationToken, Task<Stream>> Stream { get => (Func<CancellationToken, Task<Stream>>)GetValue(StreamProperty); set => SetValue(StreamProperty, value); }
-        public override bool IsEmpty => Stream == null;
     }
 
     public class ProgressBar : View
@@ -503,9 +428,7 @@ namespace Xamarin.Forms
     public class ActivityIndicator : View
     {
         public static readonly BindableProperty IsRunningProperty = BindableProperty.Create(nameof(IsRunning), typeof(bool), typeof(ActivityIndicator), false);
-        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(ActivityIndicator), Color.Default);
         public bool IsRunning { get => (bool)GetValue(IsRunningProperty); set => SetValue(IsRunningProperty, value); }
-        public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
     }
 
     public class WebView : View
@@ -517,7 +440,6 @@ namespace Xamarin.Forms
 
     public abstract class WebViewSource : BindableObject
     {
-        public static implicit operator WebViewSource(Uri url) => new UrlWebViewSource { Url = url?.AbsoluteUri };
         public static implicit operator WebViewSource(string url) => new UrlWebViewSource { Url = url };
     }
 
@@ -525,13 +447,5 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty UrlProperty = BindableProperty.Create(nameof(Url), typeof(string), typeof(UrlWebViewSource), default(string));
         public string Url { get => (string)GetValue(UrlProperty); set => SetValue(UrlProperty, value); }
-    }
-
-    public class HtmlWebViewSource : WebViewSource
-    {
-        public static readonly BindableProperty HtmlProperty = BindableProperty.Create(nameof(Html), typeof(string), typeof(HtmlWebViewSource), default(string));
-        public static readonly BindableProperty BaseUrlProperty = BindableProperty.Create(nameof(BaseUrl), typeof(string), typeof(HtmlWebViewSource), default(string));
-        public string Html { get => (string)GetValue(HtmlProperty); set => SetValue(HtmlProperty, value); }
-        public string BaseUrl { get => (string)GetValue(BaseUrlProperty); set => SetValue(BaseUrlProperty, value); }
     }
 }

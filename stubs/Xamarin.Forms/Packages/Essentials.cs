@@ -57,13 +57,9 @@ namespace Xamarin.Essentials
 
         // As Essentials does, a null value removes the key.
         public static void Set(string key, string value) => Update(v => { if (value == null) v.Remove(key); else v[key] = value; });
-
-        public static void Remove(string key) => Update(v => v.Remove(key));
-
-        public static void Clear() => Update(v => v.Clear());
     }
 
-    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+    public enum NetworkAccess { None, Internet }
 
     public static class Connectivity
     {
@@ -75,7 +71,7 @@ namespace Xamarin.Essentials
                 ? NetworkAccess.Internet : NetworkAccess.None;
     }
 
-    public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted }
+    public enum PermissionStatus { Denied, Granted }
 
     public static class Permissions
     {
