@@ -265,28 +265,25 @@ namespace Phone
             return text.ToString();
         }
 
-        public Page TopPage()
-        {
-            Page page = App.MainPage;
-            while (true)
-            {
-                if (page is NavigationPage nav && nav.CurrentPage != null)
-                    page = nav.CurrentPage;
-                else if (page is TabbedPage tabs && tabs.CurrentPage != null && page != Tabs())
-                    page = tabs.CurrentPage;
-                else if (page is TabbedPage tabbed && tabbed.CurrentPage != null)
-                    return tabbed.CurrentPage;
-                else
-                    return page;
-            }
-        }
-
-        TabbedPage Tabs()
+        // The page on top of the navigation stack.
+        Page NavigationTop()
         {
             Page page = App.MainPage;
             while (page is NavigationPage nav && nav.CurrentPage != null)
                 page = nav.CurrentPage;
-            return page as TabbedPage;
+            return page;
+        }
+
+        // The page shown: the current tab when the navigation top is a TabbedPage.
+        public Page TopPage()
+        {
+            var top = NavigationTop();
+            return top is TabbedPage tabs && tabs.CurrentPage != null ? tabs.CurrentPage : top;
+        }
+
+        TabbedPage Tabs()
+        {
+            return NavigationTop() as TabbedPage;
         }
 
         // The page a person sees and touches: the top popup, else the top page.
