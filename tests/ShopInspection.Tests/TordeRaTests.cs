@@ -114,6 +114,12 @@ namespace ShopInspection.Tests
             Animations.AnimateButtonReleased(pressed);
             UiLoop.RunUntilIdle();
             Assert.Equal(20, pressed.FontSize, 6);
+
+            var frame = new Frame();
+            Animations.AnimateScaleBounceInOut(frame);
+            UiLoop.RunUntilIdle();
+            Assert.True(frame.IsVisible);
+            Assert.Equal(1, frame.Scale, 6);
         }
 
         [Fact]

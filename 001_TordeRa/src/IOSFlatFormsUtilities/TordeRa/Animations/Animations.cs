@@ -62,7 +62,7 @@ namespace TordeRa
             }
             else if(view is Frame)
             {
-                view.IsVisible = false;
+                view.IsVisible = true;
 
                 Frame frame = (view as Frame);
 
