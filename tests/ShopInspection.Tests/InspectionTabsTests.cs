@@ -7,6 +7,7 @@ using ShopInspection.Inspections;
 using ShopInspection.Models;
 using ShopInspection.Models.InspectionItems;
 using ShopInspection.Models.InspectionModels;
+using ShopInspection.QualifyingInfo;
 using Xunit;
 
 namespace ShopInspection.Tests
@@ -105,7 +106,7 @@ namespace ShopInspection.Tests
             Assert.True(pulled.DamageCleared);
 
             // the Done toggles of the four sides
-            Do("back", "tap 5", "tap 7", "tap 9", "tap 3");
+            Do("back", "tap 3", "tap 5", "tap 7", "tap 9");
             Assert.True(Constants.AllDamagesDone);
         }
 
@@ -193,6 +194,21 @@ namespace ShopInspection.Tests
             Do($"tap {issues} 2", "tap Delete Issue(s)");
             Assert.Contains("button: Add Issue", Shown);
             Assert.Contains("list: 1 rows\n      1. 4502  013  013-003", Lines);
+        }
+
+        [Fact]
+        public void QualifyingAndDamageLookupsStandMissingData()
+        {
+            Constants.CurrentInspection = null;
+            var model = new QualifyingInfoViewModel();
+            model.ReeferHourMeter = model.ReeferHourMeter2 = model.ReeferHourMeter3 = 120;
+            Assert.Null(model.Trailers);
+            Assert.Equal(default, model.InspectionDateTime);
+
+            Constants.CurrentInspection = new InspectionModel { Damages = null };
+            Assert.True(Damage.NewDamage(2, TruckSide.Front));
+            Assert.Null(Damage.GetDamage(2, TruckSide.Rear));
+            Assert.Empty(Damage.GetDamageListBySideByClaimNumber(TruckSide.Driver, ""));
         }
 
         [Fact]

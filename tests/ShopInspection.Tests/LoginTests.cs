@@ -30,6 +30,10 @@ namespace ShopInspection.Tests
             // the shop list is kept and the last shop is chosen on the next start
             Restart();
             Assert.Contains("picker \"Select Shop\": Phoenix", Shown);
+
+            // a password with & and + reaches the server as typed
+            Login("rlee", "tires&rims+1");
+            Assert.Contains("Start New Inspection", Shown);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -6,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using ShopInspection.Globals;
 using ShopInspection.Models.InspectionItems;
 using ShopInspection.Models.PostModels;
+using ShopInspection.Models.Units;
 using ShopInspection.Models.Razor;
 using ShopInspection.Review;
 using Xunit;
@@ -201,6 +203,9 @@ namespace ShopInspection.Tests
             // steer axle, then the spare (axle 0), then the drive axles; each axle lists its tires right to left
             Assert.Equal(new[] { "RF,LF", "SPARE", "RFO,RFI,LFI,LFO", "RRO,RRI,LRI,LRO" }, truck.Axles.Select(a => string.Join(",", a.Tires.Select(t => t.WP))));
             Assert.Equal("Pads worn", truck.AdditionalIssues.Single().Comments);
+            var axleZeroOnly = new UnitBaseWC();
+            axleZeroOnly.SetTires(new ObservableCollection<Tire> { new Tire { Code = "LF" }, new Tire { Code = "RF" } }, true);
+            Assert.Single(axleZeroOnly.Axles);
 
             var dry = new DryTrailerWC(inspection.Trailers[0]);
             Assert.Equal(new[] { "INSPECTOR NAME", "SERVICE DUE", "DRIVER NAME", "ANNUAL DUE", "CELL #", "WORK PENDINGS", "RO'S SINCE LAST PM", "PM'S DUE" }, dry.InformationItems.Select(i => i.Label));

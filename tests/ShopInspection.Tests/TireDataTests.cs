@@ -182,6 +182,14 @@ namespace ShopInspection.Tests
             Pull(null, "53150");
             Do("tab Tire Data");
             Assert.Equal("53150 LFI|53150 LFO|53150 LRI|53150 LRO|53150 RRI|53150 RRO|53150 RFI|53150 RFO|53150 SPARE", string.Join("|", Walk(3)));
+
+            // a truck with one drive axle, and a chassis trailer with a spare
+            Restart();
+            Pull("4503", "C4410");
+            Do("tab Tire Data");
+            Assert.DoesNotContain("!! alert", Shown);
+            Assert.Equal("LF RF LRO LRI RRI RRO", string.Join(" ", Constants.CurrentInspection.Truck.Tires.Select(t => t.Code)));
+            Assert.Equal("SPARE", Constants.CurrentInspection.Trailers[0].Tires.Last().Code);
         }
     }
 }

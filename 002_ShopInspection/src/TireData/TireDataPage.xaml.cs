@@ -71,6 +71,7 @@ namespace ShopInspection.TireData
                 {
                     MainLayout.Children.RemoveAt(MainLayout.Children.Count - 1);
                 }
+                TireImages.Clear();
                 RenderNewTireData = false;
             }
 
@@ -334,7 +335,7 @@ namespace ShopInspection.TireData
         ObservableCollection<Tire> OrganizeTruckTires()
         {
             var tires = new ObservableCollection<Tire>();
-            foreach (Tire t in CurrentInspection.Truck.Tires)
+            for (int i = 0; i < 11; i++) // a slot for each tire code below
             {
                 tires.Add(new Tire());
             }
@@ -382,11 +383,11 @@ namespace ShopInspection.TireData
 
                 }
 
-                foreach (Tire t in tires)
+                for (int i = tires.Count - 1; i >= 0; i--)
                 {
-                    if (t == null)
+                    if (!CurrentInspection.Truck.Tires.Contains(tires[i]))
                     {
-                        tires[tires.IndexOf(t)] = new Tire();
+                        tires.RemoveAt(i);
                     }
                 }
             }
@@ -482,6 +483,10 @@ namespace ShopInspection.TireData
                         else if (trailer.Tires[i].Code == "RRO")
                         {
                             tires[13] = trailer.Tires[i];
+                        }
+                        else if (trailer.Tires[i].Code == SPARE_CODE)
+                        {
+                            tires[14] = trailer.Tires[i];
                         }
                     }
                 }
@@ -761,7 +766,7 @@ namespace ShopInspection.TireData
             int foundIndex;
             if (CurrentInspection.Truck != null)
             {
-                foundIndex = GetAxleCount(CurrentInspection.Truck.Tires).FindIndex(IsSpare);
+                foundIndex = CurrentInspection.Truck.Tires.ToList().FindIndex(t => IsSpare(CurrentInspection.Truck.Tires.Count(o => o.Axle == t.Axle)));
                 if (foundIndex != -1 && foundIndex != CurrentInspection.Truck.Tires.Count - 1)
                 {
                     CurrentInspection.Truck.Tires.Move(foundIndex, CurrentInspection.Truck.Tires.Count - 1);
@@ -770,7 +775,7 @@ namespace ShopInspection.TireData
 
             foreach (Trailer trailer in viewModel.Trailers)
             {
-                foundIndex = GetAxleCount(trailer.Tires).FindIndex(IsSpare);
+                foundIndex = trailer.Tires.ToList().FindIndex(t => IsSpare(trailer.Tires.Count(o => o.Axle == t.Axle)));
                 if (foundIndex != -1 && foundIndex != trailer.Tires.Count - 1)
                 {
                     trailer.Tires.Move(foundIndex, trailer.Tires.Count - 1);

@@ -1,7 +1,6 @@
-// Stand-in for Xam.Plugin.Media (CrossMedia camera): the "camera" writes a small blank PNG under <data folder>/photos/<Directory>/ and returns it.
+// Stand-in for Xam.Plugin.Media (CrossMedia camera): the "camera" writes a small blank PNG as <data folder>/photos/<Directory>/<Name> and returns it.
 using System;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
@@ -25,19 +24,17 @@ namespace Plugin.Media
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default)
         {
             token.ThrowIfCancellationRequested();
-            var dir = Path.Combine(Xamarin.Essentials.AppData.Folder, "photos", Clean(options?.Directory ?? ""));
+            var dir = Path.Combine(Xamarin.Essentials.AppData.Folder, "photos", options?.Directory ?? "");
             Directory.CreateDirectory(dir);
-            var name = Path.GetFileNameWithoutExtension(Clean(options?.Name ?? ""));
+            // The name is a path under the directory, as on the device: a '/' in it points into a folder that is not there.
+            var name = options?.Name ?? "";
             if (name == "") name = "IMG_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
+            name = Path.ChangeExtension(name, null);
             var path = Path.Combine(dir, name + ".png");
             for (var i = 1; File.Exists(path); i++) path = Path.Combine(dir, $"{name}_{i}.png");
             File.WriteAllBytes(path, BlankPng);
             return Task.FromResult(new MediaFile(path, () => File.OpenRead(path)));
         }
-
-        // The app names photos after DateTime.ToString(), which may hold '/' and ':'.
-        static string Clean(string name) =>
-            new string(name.Select(c => Path.GetInvalidFileNameChars().Contains(c) || c == ':' ? '-' : c).ToArray()).Trim();
     }
 }
 

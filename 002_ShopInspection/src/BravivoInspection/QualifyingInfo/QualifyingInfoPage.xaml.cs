@@ -393,6 +393,10 @@ namespace ShopInspection.QualifyingInfo
                 viewModel.TrailerNumberErrorText = "";
                 viewModel.UnitNumberErrorText = "";
             }
+            else if (entry != null)
+            {
+                viewModel.Trailer2Visible = false;
+            }
         }
 
         void XfxEntry_TextChangedTrailer2(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)

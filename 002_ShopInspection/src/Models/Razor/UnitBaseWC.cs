@@ -85,7 +85,7 @@ namespace ShopInspection.Models.Razor
             }
 
 
-            if(isTruck && zeroAxlePresent)
+            if(isTruck && zeroAxlePresent && Axles.Count > 1)
                 Axles.Move(0,1);
         }
     }

@@ -522,7 +522,7 @@ namespace ShopInspection.Review
                             missingTires = missingTires + tire.Code + ", ";
                         }
                     }
-                    else
+                    else if (tire.Code != Constants.SPARE_CODE)
                     {
                         if (!tire.Reviewed)
                         {
@@ -559,7 +559,7 @@ namespace ShopInspection.Review
                                 missingTires = missingTires + tire.Code + ", ";
                             }
                         }
-                        else
+                        else if (tire.Code != Constants.SPARE_CODE)
                         {
                             if (!tire.Reviewed)
                             {

@@ -18,9 +18,9 @@ namespace ShopInspection.CustomViews
         public List<Tire> AllTiresOnAxle { get; set; }
 
         public static readonly BindableProperty RowProperty =
-            BindableProperty.Create("Row", typeof(int), typeof(int), 0);
+            BindableProperty.Create("Row", typeof(int), typeof(TireImage), 0);
         public static readonly BindableProperty ColProperty =
-            BindableProperty.Create("Col", typeof(int), typeof(int), 0);
+            BindableProperty.Create("Col", typeof(int), typeof(TireImage), 0);
 
         public int Row
         {

@@ -37,9 +37,10 @@ namespace ShopInspection.DamageData
             }
         }
 
-        public bool BackClear;
-        public bool DriverClear;
-        public bool PassengerClear;
+        private bool backClear, driverClear, passengerClear;
+        public bool BackClear { get { return backClear; } set { backClear = value; CheckForAllClear(); } }
+        public bool DriverClear { get { return driverClear; } set { driverClear = value; CheckForAllClear(); } }
+        public bool PassengerClear { get { return passengerClear; } set { passengerClear = value; CheckForAllClear(); } }
 
         private  Claim claim;
         public  Claim Claim

@@ -50,7 +50,7 @@ namespace ShopInspection.DamageData
                             VerticalOptions = LayoutOptions.FillAndExpand,
                         };
                         layout.BindingContext = new DamageViewModel();
-                        layout.SetBinding(Gesture.TappedProperty, "{Binding CanvasTappedCommand}");
+                        layout.SetBinding(Gesture.TappedProperty, "CanvasTappedCommand");
 
                         Grid.SetRow(layout, row);
                         Grid.SetColumn(layout, col);

@@ -14,7 +14,7 @@ namespace ShopInspection.MainMenu
         private MainMenuPage page;
         private int position = 0;
         private bool inSelectMode = false;
-        private bool notInSelectMode;
+        private bool notInSelectMode = true;
         private bool loading = false;
         public bool Loading
         {

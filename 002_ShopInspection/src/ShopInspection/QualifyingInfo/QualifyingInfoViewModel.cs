@@ -49,12 +49,12 @@ namespace ShopInspection.QualifyingInfo
 
         public ObservableCollection<Trailer> Trailers
         {
-            get => Inspection.Trailers;
+            get => Inspection?.Trailers;
         }
 
         public DateTime InspectionDateTime
         {
-            get => Inspection.InspectionDateTime;
+            get => Inspection?.InspectionDateTime ?? default;
         }
 
         public string UnitNumberErrorText
@@ -338,7 +338,7 @@ namespace ShopInspection.QualifyingInfo
             get => _reeferHourMeter;
             set
             {
-                if(Inspection.Trailers != null && Inspection.Trailers.Count > 0 && Inspection.Trailers[0].IsReefer())
+                if(Inspection != null && Inspection.Trailers != null && Inspection.Trailers.Count > 0 && Inspection.Trailers[0].IsReefer())
                 {
                     Inspection.Trailers[0].ReeferHours = value;
                 }
@@ -352,7 +352,7 @@ namespace ShopInspection.QualifyingInfo
             get => _reeferHourMeter2;
             set
             {
-                if (Inspection.Trailers != null && Inspection.Trailers.Count > 1 && Inspection.Trailers[1].IsReefer())
+                if (Inspection != null && Inspection.Trailers != null && Inspection.Trailers.Count > 1 && Inspection.Trailers[1].IsReefer())
                 {
                     Inspection.Trailers[1].ReeferHours = value;
                 }
@@ -366,7 +366,7 @@ namespace ShopInspection.QualifyingInfo
             get => _reeferHourMeter3;
             set
             {
-                if (Inspection.Trailers != null && Inspection.Trailers.Count > 2 && Inspection.Trailers[2].IsReefer())
+                if (Inspection != null && Inspection.Trailers != null && Inspection.Trailers.Count > 2 && Inspection.Trailers[2].IsReefer())
                 {
                     Inspection.Trailers[2].ReeferHours = value;
                 }

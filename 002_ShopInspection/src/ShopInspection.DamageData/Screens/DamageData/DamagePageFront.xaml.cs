@@ -56,7 +56,7 @@ namespace ShopInspection.DamageData
                             layout.Children.Add(text);
                         }
                         layout.BindingContext = new DamageViewModel();
-                        layout.SetBinding(ShopInspection.Gestures.Gesture.TappedProperty, "{Binding CanvasTappedCommand}");
+                        layout.SetBinding(ShopInspection.Gestures.Gesture.TappedProperty, "CanvasTappedCommand");
                         layout.SetValue(Grid.RowProperty, row);
                         layout.SetValue(Grid.ColumnProperty, col);
                         layout.GestureRecognizers.Add(new TapGestureRecognizer((view, arg) => HandleAction(view, arg)));

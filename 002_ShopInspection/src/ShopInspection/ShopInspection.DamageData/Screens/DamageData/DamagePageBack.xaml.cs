@@ -47,7 +47,7 @@ namespace ShopInspection.DamageData
                             VerticalOptions = LayoutOptions.FillAndExpand,
                             BindingContext = new DamageViewModel()
                         };
-                        absoluteLayout.SetBinding(Gesture.TappedProperty, "{Binding CanvasTappedCommand}");
+                        absoluteLayout.SetBinding(Gesture.TappedProperty, "CanvasTappedCommand");
                         Grid.SetRow(absoluteLayout, row);
                         Grid.SetColumn(absoluteLayout, col);
                         absoluteLayout.GestureRecognizers.Add(new TapGestureRecognizer(HandleAction));

@@ -141,7 +141,7 @@ namespace ShopInspection.CustomViews
             else
             {
                 HandleInvalidForm();
-                return false;
+                return true;
             }
         }
 
@@ -250,7 +250,7 @@ namespace ShopInspection.CustomViews
                 }
 
 
-                var myfilename = DateTime.UtcNow.ToString() + ".jpg";
+                var myfilename = DateTime.UtcNow.ToString("yyyyMMdd_HHmmss_fff") + ".jpg";
 
 
                 var file = await CrossMedia.Current.TakePhotoAsync(
@@ -265,8 +265,9 @@ namespace ShopInspection.CustomViews
                 if(file != null) {
 
                     string imageCode = "";
-                    MemoryStream mstr = new MemoryStream();
-                    file.GetStream().CopyTo(mstr);
+                    using MemoryStream mstr = new MemoryStream();
+                    using (var photoStream = file.GetStream())
+                        photoStream.CopyTo(mstr);
                     imageCode = Convert.ToBase64String(mstr.ToArray());
 
                     DamageImage nImage = new DamageImage(ImageSource.FromStream(() =>

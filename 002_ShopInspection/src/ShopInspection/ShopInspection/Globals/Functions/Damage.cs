@@ -13,7 +13,7 @@ namespace ShopInspection.Globals.Functions
         {
             var list = GetDamageListBySide(side);
 
-            foreach (DamageItem dmg in list)
+            foreach (DamageItem dmg in list ?? new ObservableCollection<DamageItem>())
             {
                 if (dmg.Quadrant == quad)
                 {
@@ -27,7 +27,7 @@ namespace ShopInspection.Globals.Functions
         {
             var list = GetDamageListBySide(side);
 
-            foreach (DamageItem dmg in list)
+            foreach (DamageItem dmg in list ?? new ObservableCollection<DamageItem>())
             {
                 if (dmg.Quadrant == quad)
                 {
@@ -78,7 +78,7 @@ namespace ShopInspection.Globals.Functions
             ObservableCollection<DamageItem> damageItems = new ObservableCollection<DamageItem>();
             if (!Constants.TRAILER_ONLY)
             {
-                foreach (var di in dmgs)
+                foreach (var di in dmgs ?? new ObservableCollection<DamageItem>())
                 {
                     damageItems.Add(di);
                 }

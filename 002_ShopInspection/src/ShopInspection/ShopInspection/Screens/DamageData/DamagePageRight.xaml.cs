@@ -46,7 +46,7 @@ namespace ShopInspection.DamageData
 						l.HorizontalOptions = LayoutOptions.FillAndExpand;
 						l.VerticalOptions = LayoutOptions.FillAndExpand;
 						l.BindingContext = new DamageViewModel ();
-						l.SetBinding (Gesture.TappedProperty, "{Binding CanvasTappedCommand}");
+						l.SetBinding (Gesture.TappedProperty, "CanvasTappedCommand");
 						Grid.SetRow (l, i);
 						Grid.SetColumn (l, j);
 						l.GestureRecognizers.Add (new TapGestureRecognizer (HandleAction));

@@ -272,7 +272,7 @@ namespace ShopInspection.CustomViews
                     await DisplayAlert("No Camera", "No camera available.", Constants.DISPLAY_ALERT_OK_BUTTON_TEXT);
                     return;
                 }
-                var filename = DateTime.UtcNow.ToString() + ".jpg";
+                var filename = DateTime.UtcNow.ToString("yyyyMMdd_HHmmss_fff") + ".jpg";
                 var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                 {
                     Directory = "ShopInspection",
@@ -285,8 +285,9 @@ namespace ShopInspection.CustomViews
                     return;
 
                 string b64 = "";
-                System.IO.MemoryStream memStream = new System.IO.MemoryStream();
-                file.GetStream().CopyTo(memStream);
+                using System.IO.MemoryStream memStream = new System.IO.MemoryStream();
+                using (var photoStream = file.GetStream())
+                    photoStream.CopyTo(memStream);
                 byte[] bytes = memStream.ToArray();
                 b64 = Convert.ToBase64String(bytes);
 
