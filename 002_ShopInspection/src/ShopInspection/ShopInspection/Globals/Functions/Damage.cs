@@ -13,7 +13,7 @@ namespace ShopInspection.Globals.Functions
         {
             var list = GetDamageListBySide(side);
 
-            foreach (DamageItem dmg in list ?? new ObservableCollection<DamageItem>())
+            foreach (DamageItem dmg in list)
             {
                 if (dmg.Quadrant == quad)
                 {
@@ -27,7 +27,7 @@ namespace ShopInspection.Globals.Functions
         {
             var list = GetDamageListBySide(side);
 
-            foreach (DamageItem dmg in list ?? new ObservableCollection<DamageItem>())
+            foreach (DamageItem dmg in list)
             {
                 if (dmg.Quadrant == quad)
                 {
@@ -40,7 +40,7 @@ namespace ShopInspection.Globals.Functions
 
         public static ObservableCollection<DamageItem> GetDamageListBySide(TruckSide side)
         {
-            ObservableCollection<DamageItem> dmgs = null;
+            ObservableCollection<DamageItem> dmgs = new ObservableCollection<DamageItem>();
 
             if (Constants.CurrentInspection.Damages != null)
             {
@@ -78,7 +78,7 @@ namespace ShopInspection.Globals.Functions
             ObservableCollection<DamageItem> damageItems = new ObservableCollection<DamageItem>();
             if (!Constants.TRAILER_ONLY)
             {
-                foreach (var di in dmgs ?? new ObservableCollection<DamageItem>())
+                foreach (var di in dmgs)
                 {
                     damageItems.Add(di);
                 }
