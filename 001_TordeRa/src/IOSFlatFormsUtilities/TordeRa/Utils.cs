@@ -84,7 +84,7 @@ namespace TordeRa
             return rad / Math.PI * 180.0;
         }
 
-        public static bool HasIntenertAccess()
+        public static bool HasInternetAccess()
         {
             return Connectivity.NetworkAccess == NetworkAccess.Internet;
         }
@@ -147,8 +147,8 @@ namespace TordeRa
             if (navigationPage != null && navigationPage.BarBackgroundColor == Color.FromRgb(96, 88, 101))
             {
                 var animation = new Animation();
-                var scaleZoom = new Animation(v => navigationPage.BarBackgroundColor = ColorFromTo(Color.FromRgb(96, 88, 101), Color.FromRgb(176, 0, 34), v), 0, 1, Easing.CubicOut);
-                animation.Add(0, 1, scaleZoom);
+                var colorChange = new Animation(v => navigationPage.BarBackgroundColor = ColorFromTo(Color.FromRgb(96, 88, 101), Color.FromRgb(176, 0, 34), v), 0, 1, Easing.CubicOut);
+                animation.Add(0, 1, colorChange);
                 animation.Commit(navigationPage, "NavigationColorCHnage", 16, 500);
             }
         }

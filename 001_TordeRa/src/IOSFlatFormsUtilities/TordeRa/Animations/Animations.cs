@@ -50,15 +50,15 @@ namespace TordeRa
             }
             else if (view is Image)
             {
-                Image label = (view as Image);
+                Image image = (view as Image);
 
-                var scale = label.Scale;
+                var scale = image.Scale;
                 var smallScale = scale * 0.85;
-                var scaleZoom = new Animation(v => label.Scale = v, scale, smallScale, Easing.CubicIn);
-                var scaleNormalize = new Animation(v => label.Scale = v, smallScale, scale, Easing.CubicOut);
+                var scaleZoom = new Animation(v => image.Scale = v, scale, smallScale, Easing.CubicIn);
+                var scaleNormalize = new Animation(v => image.Scale = v, smallScale, scale, Easing.CubicOut);
                 animation.Add(0, 0.5, scaleZoom);
                 animation.Add(0.5, 1, scaleNormalize);
-                animation.Commit(label, "LabelAnimateScaleImage", 8, 200);
+                animation.Commit(image, "LabelAnimateScaleImage", 8, 200);
             }
             else if(view is Frame)
             {
@@ -75,11 +75,9 @@ namespace TordeRa
                 animation.Commit(frame, "FrameAnimateScaleFrame", 8, 200);
             }
         }
-        public static void AnimateScaleBounceInOutFrame(Frame view)
+        public static void AnimateScaleBounceInOutFrame(Frame frame)
         {
             var animation = new Animation();
-            
-            Frame frame = view;
 
             var scale = frame.Scale;
             var smallScale = scale * 0.85;
@@ -101,10 +99,10 @@ namespace TordeRa
             }
             else if(view is Picker)
             {
-                var label = (view as Picker);
-                var fontSizeHorizontal = new Animation(v => label.FontSize = v, from, to, Easing.Linear);
+                var picker = (view as Picker);
+                var fontSizeHorizontal = new Animation(v => picker.FontSize = v, from, to, Easing.Linear);
                 animation.Add(0, 1, fontSizeHorizontal);
-                animation.Commit(label, "LabelAnimateFromTo", 8, 5000);
+                animation.Commit(picker, "LabelAnimateFromTo", 8, 5000);
             }
         }
 
