@@ -39,6 +39,10 @@ namespace ShopInspection.Tests
         [Fact]
         public void ALoginThatFailsStaysOnTheLoginPage()
         {
+            Do("tap Login");
+            Assert.Contains("!! alert: Login Failed: Please enter a username.", Shown);
+            Do("answer Ok", "answer Ok");
+
             Do("type Username jsmith", "type Password shop123", "tap Login");
             Assert.Contains("!! alert: Login Failed: Error with shop picker. No shop name found.", Shown);
             Do("answer Ok");

@@ -63,7 +63,7 @@ namespace ShopInspection.Globals.Functions
 
         public static string GET_LOGIN_INFO(string username, string password)
         {
-            return "/GetLoginInfo?" + "username=" + Uri.EscapeDataString(username) + "&password=" + Uri.EscapeDataString(password);
+            return "/GetLoginInfo?" + "username=" + Uri.EscapeDataString(username ?? "") + "&password=" + Uri.EscapeDataString(password ?? "");
         }
 
         private static string GET_TRAILER_INSPECTION_DATA(string trailerNumber)
