@@ -73,21 +73,21 @@ namespace ShopInspection.DamageData {
             this.ReadWriteMode = ReadWriteMode;
             RoadWorthy = true;
             EquipmentTypeOptions = new List<string>() { "Truck", "Trailer", "Container", "Dolly" };
-            LongPressedLabel = new Command(HandleAction);
-            DeleteListClicked = new Command(HandleAction1);
+            LongPressedLabel = new Command(LongPressHandleAction);
+            DeleteListClicked = new Command(LongPressDeleteHandleAction);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged([CallerMemberName]string propertyName = null) {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
-        void HandleAction1() {
+        void LongPressDeleteHandleAction() {
             if (InSelectionMode) {
                 var imagelist = page.FindByName("ImageList");
             }
         }
 
-        void HandleAction(object obj) {
+        void LongPressHandleAction(object obj) {
             if (!InSelectionMode) {
                 InSelectionMode = true;
                 position = (int)obj - 1;

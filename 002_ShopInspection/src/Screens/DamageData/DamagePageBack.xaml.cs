@@ -37,21 +37,21 @@ namespace ShopInspection.DamageData
             if (BackgroundGrid.Children.Count < 4)
             {
                 List<GridStackLayout> layouts = new List<GridStackLayout>();
-                for (var row = 0; row < 32; row++)
+                for (var row = 0; row < NumRows; row++)
                 {
-                    for (var col = 0; col < 18; col++)
+                    for (var col = 0; col < NumCols; col++)
                     {
-                        GridStackLayout absoluteLayout = new GridStackLayout(row, col)
+                        GridStackLayout layout = new GridStackLayout(row, col)
                         {
                             HorizontalOptions = LayoutOptions.FillAndExpand,
                             VerticalOptions = LayoutOptions.FillAndExpand,
                             BindingContext = new DamageViewModel()
                         };
-                        absoluteLayout.SetBinding(Gesture.TappedProperty, "CanvasTappedCommand");
-                        Grid.SetRow(absoluteLayout, row);
-                        Grid.SetColumn(absoluteLayout, col);
-                        absoluteLayout.GestureRecognizers.Add(new TapGestureRecognizer(HandleAction));
-                        layouts.Add(absoluteLayout);
+                        layout.SetBinding(Gesture.TappedProperty, "CanvasTappedCommand");
+                        Grid.SetRow(layout, row);
+                        Grid.SetColumn(layout, col);
+                        layout.GestureRecognizers.Add(new TapGestureRecognizer(HandleAction));
+                        layouts.Add(layout);
                     }
                 }
                 layouts.ForEach(layout => BackgroundGrid.Children.Add(layout));  
@@ -90,9 +90,9 @@ namespace ShopInspection.DamageData
         }
 
         [Obsolete]
-        async void HandleAction(View arg1, object arg2)
+        async void HandleAction(View view, object args)
         {
-            await BaseHandle(arg1, TruckSide.Rear);
+            await BaseHandle(view, TruckSide.Rear);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace ShopInspection.DamageData
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public abstract partial class DamagePageBase : BaseContentPage
     {
-    public int NumRows = 18, NumCols = 32;
+    public int NumCols = 18, NumRows = 32;
     public string ClaimNumber = "";
     public DamagePageBase()
     {
@@ -34,8 +34,8 @@ namespace ShopInspection.DamageData
         Image img = GetDamageImage(side, item.Quadrant);
         Grid.SetRow(img, 0);
         Grid.SetColumn(img, 0);
-        Grid.SetRowSpan(img, NumCols);
-        Grid.SetColumnSpan(img, NumRows);
+        Grid.SetRowSpan(img, NumRows);
+        Grid.SetColumnSpan(img, NumCols);
 
         grid.Children.Insert(1, img);
     }
@@ -63,9 +63,9 @@ namespace ShopInspection.DamageData
         };
     }
 
-    public async Task BaseHandle(View arg1, TruckSide side)
+    public async Task BaseHandle(View view, TruckSide side)
     {
-        var layout = (GridStackLayout)arg1;
+        var layout = (GridStackLayout)view;
         Console.WriteLine("Row = " + layout.Row + ", Col = " + layout.Col);
         int quad = GetQuadrant(layout.Row, layout.Col);
         Console.WriteLine("Quad = " + quad);

@@ -34,9 +34,9 @@ namespace ShopInspection.DamageData
             if (BackgroundGrid.Children.Count < 4)
             {
                 List<GridStackLayout> cells = new List<GridStackLayout>();
-                for (int row = 0; row < 32; row++)
+                for (int row = 0; row < NumRows; row++)
                 {
-                    for (int col = 0; col < 18; col++)
+                    for (int col = 0; col < NumCols; col++)
                     {
                         GridStackLayout layout = new GridStackLayout(row, col)
                         {
@@ -117,9 +117,9 @@ namespace ShopInspection.DamageData
         }
 
         [Obsolete]
-        async void HandleAction(View arg1, object arg2)
+        async void HandleAction(View view, object args)
         {
-            await BaseHandle(arg1, TruckSide.Front);
+            await BaseHandle(view, TruckSide.Front);
         }
     }
 }

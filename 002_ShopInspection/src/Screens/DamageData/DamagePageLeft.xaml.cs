@@ -39,9 +39,9 @@ namespace ShopInspection.DamageData
             if (BackgroundGrid.Children.Count < 4)
             {
                 List<GridStackLayout> layouts = new List<GridStackLayout>();
-                for (var row = 0; row < 32; row++)
+                for (var row = 0; row < NumRows; row++)
                 {
-                    for (var col = 0; col < 18; col++)
+                    for (var col = 0; col < NumCols; col++)
                     {
 
                         GridStackLayout layout = new GridStackLayout(row, col)
@@ -81,9 +81,9 @@ namespace ShopInspection.DamageData
         }
 
         [Obsolete]
-        private async void HandleAction(View arg1, object arg2)
+        private async void HandleAction(View view, object args)
         {
-            await BaseHandle(arg1, TruckSide.Driver);
+            await BaseHandle(view, TruckSide.Driver);
         }
 
         public override int GetQuadrant(int row, int col)

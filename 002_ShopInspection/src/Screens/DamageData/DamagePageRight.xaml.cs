@@ -37,20 +37,17 @@ namespace ShopInspection.DamageData
 			if (BackgroundGrid.Children.Count < 4) {
 				List<GridStackLayout> layouts = new List<GridStackLayout> ();
 
-				int rows = 32;
-				int cols = 18;
-
-				for (int i = 0; i < rows; i++) {
-					for (int j = 0; j < cols; j++) {
-						var l = new GridStackLayout (i,j);
-						l.HorizontalOptions = LayoutOptions.FillAndExpand;
-						l.VerticalOptions = LayoutOptions.FillAndExpand;
-						l.BindingContext = new DamageViewModel ();
-						l.SetBinding (Gesture.TappedProperty, "CanvasTappedCommand");
-						Grid.SetRow (l, i);
-						Grid.SetColumn (l, j);
-						l.GestureRecognizers.Add (new TapGestureRecognizer (HandleAction));
-						layouts.Add (l);
+				for (int i = 0; i < NumRows; i++) {
+					for (int j = 0; j < NumCols; j++) {
+						var layout = new GridStackLayout (i,j);
+						layout.HorizontalOptions = LayoutOptions.FillAndExpand;
+						layout.VerticalOptions = LayoutOptions.FillAndExpand;
+						layout.BindingContext = new DamageViewModel ();
+						layout.SetBinding (Gesture.TappedProperty, "CanvasTappedCommand");
+						Grid.SetRow (layout, i);
+						Grid.SetColumn (layout, j);
+						layout.GestureRecognizers.Add (new TapGestureRecognizer (HandleAction));
+						layouts.Add (layout);
 					}
 				}
 				layouts.ForEach (layout => BackgroundGrid.Children.Add (layout));
@@ -102,9 +99,9 @@ namespace ShopInspection.DamageData
 		}
 
 		[Obsolete]
-		async void HandleAction (View arg1, object arg2)
+		async void HandleAction (View view, object args)
 		{
-			await BaseHandle (arg1, TruckSide.Passenger);
+			await BaseHandle (view, TruckSide.Passenger);
 		}
 	}
 }

@@ -15,7 +15,7 @@ namespace ShopInspection.Inspections
         InspectionsPage page;
         private ObservableCollection<InspectionItem> _inspections = new ObservableCollection<InspectionItem>();
         public Command LongPressedLabel { get; set; }
-        private ObservableCollection<InspectionAdditionalItem> _add_inspections = new ObservableCollection<InspectionAdditionalItem>();
+        private ObservableCollection<InspectionAdditionalItem> _additionalIssues = new ObservableCollection<InspectionAdditionalItem>();
         public bool InSelectionMode;
         public string Notes
         {
@@ -65,8 +65,8 @@ namespace ShopInspection.Inspections
 
         public ObservableCollection<InspectionAdditionalItem> AdditionalIssues
         {
-            get { return _add_inspections; }
-            set { _add_inspections = Constants.CurrentInspection.Inspections.AdditionalItems; OnPropertyChanged("AdditionalIssues"); }
+            get { return _additionalIssues; }
+            set { _additionalIssues = Constants.CurrentInspection.Inspections.AdditionalItems; OnPropertyChanged("AdditionalIssues"); }
         }
         public List<ImageSource> images = new List<ImageSource>();
         public string[] imageNames

@@ -36,7 +36,7 @@ namespace ShopInspection.QualifyingInfo
         bool _autoOpenBudini;
         #endregion
 
-        #region converted properties
+        #region properties
         public InspectionModel Inspection
         {
             get => _inspectionModel;
@@ -392,7 +392,7 @@ namespace ShopInspection.QualifyingInfo
             if (Inspection != null)
             {
                 UnitNumber = (Inspection.Truck != null) ? Inspection.Truck.UnitNumber : "";
-                if (Inspection.Trailers != null && Inspection.Trailers != null)
+                if (Inspection.Trailers != null)
                 {
                     if (Inspection.Trailers.Count > 0)
                     {

@@ -233,8 +233,8 @@ namespace ShopInspection.Review
                 centerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
             });
 
-            var axle = new Image { HeightRequest = 40, Source = "BoxTireRotated.png", HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center };
-            Functions.UI.AddAndSetGridRowCol(0, 2, axle, centerGrid);
+            var spareTireImage = new Image { HeightRequest = 40, Source = "BoxTireRotated.png", HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center };
+            Functions.UI.AddAndSetGridRowCol(0, 2, spareTireImage, centerGrid);
 
             var depth = new Label
             {
@@ -317,7 +317,7 @@ namespace ShopInspection.Review
             };
             psiLeftBottom.SetBinding(Label.TextProperty, "treadDepth");
             psiLeftBottom.BindingContext = leftTire;
-            Functions.UI.AddAndSetGridRowCol((0 + 2), 0, psiLeftBottom, centerGrid);
+            Functions.UI.AddAndSetGridRowCol(2, 0, psiLeftBottom, centerGrid);
 
             var axle = new TireImage { Source = "Axle.png", HeightRequest = 15, ScaleX = 1.1191, Margin = new Thickness(0, 4, 0, 4), VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand };
             Grid.SetColumnSpan(axle, 3);
@@ -325,7 +325,7 @@ namespace ShopInspection.Review
 
             var tireRightOut = new Image { Source = "BoxTire.png", HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.FillAndExpand };
             Grid.SetRowSpan(tireRightOut, 3);
-            Functions.UI.AddAndSetGridRowCol(0, (0+4), tireRightOut, centerGrid);
+            Functions.UI.AddAndSetGridRowCol(0, 4, tireRightOut, centerGrid);
 
             var psiRightTop = new Label
             {
@@ -336,7 +336,7 @@ namespace ShopInspection.Review
             };
             psiRightTop.SetBinding(Label.TextProperty, "psi");
             psiRightTop.BindingContext = rightTire;
-            Functions.UI.AddAndSetGridRowCol(0, (0+4), psiRightTop, centerGrid);
+            Functions.UI.AddAndSetGridRowCol(0, 4, psiRightTop, centerGrid);
 
             var psiRightBottom = new Label
             {
@@ -347,7 +347,7 @@ namespace ShopInspection.Review
             };
             psiRightBottom.SetBinding(Label.TextProperty, "treadDepth");
             psiRightBottom.BindingContext = rightTire;
-            Functions.UI.AddAndSetGridRowCol((0 + 2), 4, psiRightBottom, centerGrid);
+            Functions.UI.AddAndSetGridRowCol(2, 4, psiRightBottom, centerGrid);
 
             return centerGrid;
         }
@@ -390,11 +390,11 @@ namespace ShopInspection.Review
             };
             psiLoBottom.SetBinding(Label.TextProperty, "treadDepth");
             psiLoBottom.BindingContext = leftTireOut;
-            Functions.UI.AddAndSetGridRowCol((0 + 2), 0, psiLoBottom, centerGrid);
+            Functions.UI.AddAndSetGridRowCol(2, 0, psiLoBottom, centerGrid);
 
             var tireLi = new Image { Source = "BoxTire.png", HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.FillAndExpand };
             Grid.SetRowSpan(tireLi, 3);
-            Functions.UI.AddAndSetGridRowCol(0, (0+1), tireLi, centerGrid);
+            Functions.UI.AddAndSetGridRowCol(0, 1, tireLi, centerGrid);
 
             var psiLiTop = new Label
             {
@@ -405,7 +405,7 @@ namespace ShopInspection.Review
             };
             psiLiTop.SetBinding(Label.TextProperty, "psi");
             psiLiTop.BindingContext = leftTireIn;
-            Functions.UI.AddAndSetGridRowCol(0, (0+1), psiLiTop, centerGrid);
+            Functions.UI.AddAndSetGridRowCol(0, 1, psiLiTop, centerGrid);
 
             var psiLiBottom = new Label
             {
@@ -416,7 +416,7 @@ namespace ShopInspection.Review
             };
             psiLiBottom.SetBinding(Label.TextProperty, "treadDepth");
             psiLiBottom.BindingContext = leftTireIn;
-            Functions.UI.AddAndSetGridRowCol((0 + 2), 1, psiLiBottom, centerGrid);
+            Functions.UI.AddAndSetGridRowCol(2, 1, psiLiBottom, centerGrid);
 
             var axle = new TireImage
             {
@@ -430,57 +430,57 @@ namespace ShopInspection.Review
             Grid.SetColumnSpan(axle, 3);
             Functions.UI.AddAndSetGridRowCol(1, 1, axle, centerGrid);
 
-            var tireRo = new Image { Source = "BoxTire.png", HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.FillAndExpand };
-            Grid.SetRowSpan(tireRo, 3);
-            Functions.UI.AddAndSetGridRowCol(0, (0+3), tireRo, centerGrid);
-
-            var psiRoTop = new Label
-            {
-                HorizontalOptions = LayoutOptions.End,
-                VerticalOptions = LayoutOptions.Center,
-                TextColor = viewModel.TextColor,
-                Margin = new Thickness(8, 0, 8, 0)
-            };
-            psiRoTop.SetBinding(Label.TextProperty, "psi");
-            psiRoTop.BindingContext = rightTireIn;
-            Functions.UI.AddAndSetGridRowCol(0, (0+3), psiRoTop, centerGrid);
-
-            var psiRoBottom = new Label
-            {
-                HorizontalOptions = LayoutOptions.End,
-                VerticalOptions = LayoutOptions.Center,
-                TextColor = viewModel.TextColor,
-                Margin = new Thickness(8, 0, 8, 0)
-            };
-            psiRoBottom.SetBinding(Label.TextProperty, "treadDepth");
-            psiRoBottom.BindingContext = rightTireIn;
-            Functions.UI.AddAndSetGridRowCol((0 + 2), 3, psiRoBottom, centerGrid);
-
-            var tireRi = new Image { Source = "BoxTire.png", HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.FillAndExpand };
+            var tireRi = new Image { Source = "BoxTire.png", HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.FillAndExpand };
             Grid.SetRowSpan(tireRi, 3);
-            Functions.UI.AddAndSetGridRowCol(0, (0+4), tireRi, centerGrid);
+            Functions.UI.AddAndSetGridRowCol(0, 3, tireRi, centerGrid);
 
             var psiRiTop = new Label
             {
-                HorizontalOptions = LayoutOptions.Start,
+                HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
                 TextColor = viewModel.TextColor,
                 Margin = new Thickness(8, 0, 8, 0)
             };
             psiRiTop.SetBinding(Label.TextProperty, "psi");
-            psiRiTop.BindingContext = rightTireOut;
-            Functions.UI.AddAndSetGridRowCol(0, (0+4), psiRiTop, centerGrid);
+            psiRiTop.BindingContext = rightTireIn;
+            Functions.UI.AddAndSetGridRowCol(0, 3, psiRiTop, centerGrid);
 
             var psiRiBottom = new Label
+            {
+                HorizontalOptions = LayoutOptions.End,
+                VerticalOptions = LayoutOptions.Center,
+                TextColor = viewModel.TextColor,
+                Margin = new Thickness(8, 0, 8, 0)
+            };
+            psiRiBottom.SetBinding(Label.TextProperty, "treadDepth");
+            psiRiBottom.BindingContext = rightTireIn;
+            Functions.UI.AddAndSetGridRowCol(2, 3, psiRiBottom, centerGrid);
+
+            var tireRo = new Image { Source = "BoxTire.png", HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.FillAndExpand };
+            Grid.SetRowSpan(tireRo, 3);
+            Functions.UI.AddAndSetGridRowCol(0, 4, tireRo, centerGrid);
+
+            var psiRoTop = new Label
             {
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Center,
                 TextColor = viewModel.TextColor,
                 Margin = new Thickness(8, 0, 8, 0)
             };
-            psiRiBottom.SetBinding(Label.TextProperty, "treadDepth");
-            psiRiBottom.BindingContext = rightTireOut;
-            Functions.UI.AddAndSetGridRowCol((0 + 2), 4, psiRiBottom, centerGrid);
+            psiRoTop.SetBinding(Label.TextProperty, "psi");
+            psiRoTop.BindingContext = rightTireOut;
+            Functions.UI.AddAndSetGridRowCol(0, 4, psiRoTop, centerGrid);
+
+            var psiRoBottom = new Label
+            {
+                HorizontalOptions = LayoutOptions.Start,
+                VerticalOptions = LayoutOptions.Center,
+                TextColor = viewModel.TextColor,
+                Margin = new Thickness(8, 0, 8, 0)
+            };
+            psiRoBottom.SetBinding(Label.TextProperty, "treadDepth");
+            psiRoBottom.BindingContext = rightTireOut;
+            Functions.UI.AddAndSetGridRowCol(2, 4, psiRoBottom, centerGrid);
 
             return centerGrid;
         }
