@@ -295,12 +295,12 @@ namespace ShopInspection.CustomViews
         private void OnItemTapped(object sender , ItemTappedEventArgs e)
         {
             if (e == null) return; // has been set to null, do not 'process' tapped event
-            var scannedData = ((ListView)sender).SelectedItem as DamageImage;
+            var tappedImage = ((ListView)sender).SelectedItem as DamageImage;
             ((ListView)sender).SelectedItem = null; // de-select the row
             
             if (viewModel.InSelectionMode)
             {
-                scannedData.Selected = !scannedData.Selected;
+                tappedImage.Selected = !tappedImage.Selected;
             }
         }
 

@@ -179,14 +179,14 @@ namespace ShopInspection.CustomViews
             if (!InSelectionMode)
             {
                 InSelectionMode = true;
-                NavigationPage n = (NavigationPage)page.Parent;
+                NavigationPage navigationPage = (NavigationPage)page.Parent;
                 Animation parentAnimation = new Animation();
                 Animation backgroundColorAnimation = new Animation((value) =>
                 {
-                    n.BarBackgroundColor = Utils.ColorFromTo(Color.FromRgb(176, 0, 34), Color.FromRgb(96, 88, 101), value);
+                    navigationPage.BarBackgroundColor = Utils.ColorFromTo(Color.FromRgb(176, 0, 34), Color.FromRgb(96, 88, 101), value);
                 }, 0, 1, Easing.CubicOut);
                 parentAnimation.Add(0, 1, backgroundColorAnimation);
-                parentAnimation.Commit(n, "NavigationColorCHnage");
+                parentAnimation.Commit(navigationPage, "NavigationColorCHnage");
                 this.READ_ONLY = true;
                 ((ListView)page.FindByName("ImageList")).IsEnabled = true;
                 var deleteBtn = (Button)page.FindByName("PhotoButton");

@@ -137,7 +137,7 @@ namespace ShopInspection.CustomViews
 
         private void Delete_Clicked(object sender, EventArgs e)
         {
-            Grid parentGrid = ((Element)this.layout).Parent as Grid;
+            Grid parentGrid = this.layout.Parent as Grid;
             DamageItem tempItem = Damage.GetDamage(quad, side);
             if (tempItem != null)
             {
@@ -147,10 +147,10 @@ namespace ShopInspection.CustomViews
                 {
                     if (child is Image)
                     {
-                        var tempGrid = child as Image;
-                        if ((tempGrid.Source).ToString() == this.GetDamageImage(side, quad).Source.ToString())
+                        var childImage = child as Image;
+                        if ((childImage.Source).ToString() == this.GetDamageImage(side, quad).Source.ToString())
                         {
-                            tempImage = tempGrid;
+                            tempImage = childImage;
                         }
                     }
                 }

@@ -30,14 +30,14 @@ namespace ShopInspection.CustomViews
 			if (!InSelectionMode)
 			{
 				InSelectionMode = true;
-				NavigationPage n = (NavigationPage)page.Parent;
-				Animation pp = new Animation();
-				var c = new Animation(
-					v => n.BarBackgroundColor = Utils.ColorFromTo(Color.FromRgb(176, 0, 34), Color.FromRgb(96, 88, 101), v),
+				NavigationPage navigationPage = (NavigationPage)page.Parent;
+				Animation animation = new Animation();
+				var colorChange = new Animation(
+					v => navigationPage.BarBackgroundColor = Utils.ColorFromTo(Color.FromRgb(176, 0, 34), Color.FromRgb(96, 88, 101), v),
 					0, 1,
 					Easing.CubicOut);
-				pp.Add(0, 1, c);
-				pp.Commit(n, "NavigationColorCHnage", 16, 500);
+				animation.Add(0, 1, colorChange);
+				animation.Commit(navigationPage, "NavigationColorCHnage", 16, 500);
 
 				READ_ONLY = true;
 				((ListView)page.FindByName("ImageList")).IsEnabled = true;

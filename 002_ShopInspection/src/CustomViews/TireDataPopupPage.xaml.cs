@@ -97,7 +97,7 @@ namespace ShopInspection.CustomViews
             {
                 if (TreadEditor != null)
                 {
-                    ((VisualElement)TreadEditor).Focus();
+                    TreadEditor.Focus();
                     if (TreadEditor.Text != null)
                     {
                         TreadEditor.CursorPosition = TreadEditor.Text.Length;
@@ -106,7 +106,7 @@ namespace ShopInspection.CustomViews
             }
             else if (TireEditor != null)
             {
-                ((VisualElement)TireEditor).Focus();
+                TireEditor.Focus();
                 if (TireEditor.Text != null)
                 {
                     TireEditor.CursorPosition = TireEditor.Text.Length;
@@ -198,7 +198,7 @@ namespace ShopInspection.CustomViews
             {
                 if (TreadEditor != null)
                 {
-                    ((VisualElement)TreadEditor).Focus();
+                    TreadEditor.Focus();
                     if (TreadEditor.Text != null)
                     {
                         TreadEditor.CursorPosition = TreadEditor.Text.Length;
@@ -207,7 +207,7 @@ namespace ShopInspection.CustomViews
             }
             else if (TireEditor != null)
             {
-                ((VisualElement)TireEditor).Focus();
+                TireEditor.Focus();
                 if (TireEditor.Text != null)
                 {
                     TireEditor.CursorPosition = TireEditor.Text.Length;
@@ -227,7 +227,7 @@ namespace ShopInspection.CustomViews
             {
                 if (TreadEditor != null)
                 {
-                    ((VisualElement)TreadEditor).Focus();
+                    TreadEditor.Focus();
                     if (TreadEditor.Text != null)
                     {
                         TreadEditor.CursorPosition = TreadEditor.Text.Length;
@@ -236,7 +236,7 @@ namespace ShopInspection.CustomViews
             }
             else if (TireEditor != null)
             {
-                ((VisualElement)TireEditor).Focus();
+                TireEditor.Focus();
                 if (TireEditor.Text != null)
                 {
                     TireEditor.CursorPosition = TireEditor.Text.Length;

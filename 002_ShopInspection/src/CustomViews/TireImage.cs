@@ -155,13 +155,13 @@ namespace ShopInspection.CustomViews
             return sourcePaths;
         }
 
-        private static string GetDriveTireSource(int valueLeft)
+        private static string GetDriveTireSource(int treadDepth)
         {
-            if (valueLeft <= Constants.DRIVE_TIRE_BAD_UPPER_LIMIT)
+            if (treadDepth <= Constants.DRIVE_TIRE_BAD_UPPER_LIMIT)
             {
                 return Constants.TIRE_IMAGESOURCE_BAD;
             }
-            else if (valueLeft <= Constants.DRIVE_TIRE_WARNING_UPPER_LIMIT)
+            else if (treadDepth <= Constants.DRIVE_TIRE_WARNING_UPPER_LIMIT)
             {
                 return Constants.TIRE_IMAGESOURCE_WARNING;
             }
@@ -171,13 +171,13 @@ namespace ShopInspection.CustomViews
             }
         }
 
-        private static string GetTrailerTireSource(int valueLeft)
+        private static string GetTrailerTireSource(int treadDepth)
         {
-            if (valueLeft <= Constants.TRAILER_TIRE_BAD_UPPER_LIMIT)
+            if (treadDepth <= Constants.TRAILER_TIRE_BAD_UPPER_LIMIT)
             {
                 return Constants.TIRE_IMAGESOURCE_BAD;
             }
-            else if (valueLeft <= Constants.TRAILER_TIRE_WARNING_UPPER_LIMIT)
+            else if (treadDepth <= Constants.TRAILER_TIRE_WARNING_UPPER_LIMIT)
             {
                 return Constants.TIRE_IMAGESOURCE_WARNING;
             }
@@ -187,13 +187,13 @@ namespace ShopInspection.CustomViews
             }
         }
 
-        private static string GetSteerTireSource(int valueLeft)
+        private static string GetSteerTireSource(int treadDepth)
         {
-            if (valueLeft <= Constants.STEER_TIRE_BAD_UPPER_LIMIT)
+            if (treadDepth <= Constants.STEER_TIRE_BAD_UPPER_LIMIT)
             {
                 return Constants.TIRE_IMAGESOURCE_BAD;
             }
-            else if (valueLeft <= Constants.STEER_TIRE_WARNING_UPPER_LIMIT)
+            else if (treadDepth <= Constants.STEER_TIRE_WARNING_UPPER_LIMIT)
             {
                 return Constants.TIRE_IMAGESOURCE_WARNING;
             }

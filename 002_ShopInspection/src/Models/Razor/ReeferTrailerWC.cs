@@ -62,13 +62,12 @@ namespace ShopInspection.Models.Razor
                 { @"PM'S DUE" ,trailer.Services.Count.ToString()},
 
             };
-            var  d = di;
 
 
 
             foreach (var str in ReeferTrailerLabels)
             {
-                InformationItems.Add(new InformationItem { Label = str, Value = d[str] });
+                InformationItems.Add(new InformationItem { Label = str, Value = di[str] });
             }
             
             this.SetTires(trailer.Tires,false);

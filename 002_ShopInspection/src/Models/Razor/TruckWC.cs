@@ -86,13 +86,12 @@ namespace ShopInspection.Models.Razor
                     { @"PM'S DUE" ,truckPmsDue(truck)},
                     {@"SERVICE DUE", UI.GetServicesDueDisplayString(truck.ServicesDue)},
                 };
-                var  d = di;
 
 
 
                 foreach (var str in TruckLabels)
                 {
-                    InformationItems.Add(new InformationItem { Label = str, Value = d[str] });
+                    InformationItems.Add(new InformationItem { Label = str, Value = di[str] });
                 }
 
                 SetTires(truck.Tires, true);

@@ -149,7 +149,6 @@ namespace ShopInspection.MainMenu
                 actionBarAnimation.Add(0, 1, anm);
                 actionBarAnimation.Commit(parent, "NavigationColorCHnage", length: 500);
 
-                var list = (ListView)page.FindByName("listView");
                 TordeRa.Navigation.ChangePage(page ,new MainMenuPage(position, Inspections), false);
             }
         }

@@ -688,7 +688,7 @@ namespace ShopInspection.TireData
             for (int i = 0; i < size; i++)
             {
                 tempTire = allTires[i];
-                int iv2 = i + 1;
+                int position = i + 1;
 
                 // Set Tire Driver
                 if (i == 0)
@@ -702,22 +702,22 @@ namespace ShopInspection.TireData
                 }
                 else if (tempTire.Seq == 1)
                 {
-                    int index = (int)Math.Ceiling((iv2) / 2d);
+                    int index = (int)Math.Ceiling(position / 2d);
                     sortedTires[index] = tempTire;
                 }
                 else if (tempTire.Seq == 2)
                 {
-                    int index = iv2 / 2 - 1;
+                    int index = position / 2 - 1;
                     sortedTires[index] = tempTire;
                 }
                 else if (tempTire.Seq == 3)
                 {
-                    int index = size - (int)Math.Ceiling((iv2) / 2d);
+                    int index = size - (int)Math.Ceiling(position / 2d);
                     sortedTires[index] = tempTire;
                 }
                 else if (tempTire.Seq == 4)
                 {
-                    int index = size - (iv2 / 2 - 1);
+                    int index = size - (position / 2 - 1);
                     sortedTires[index] = tempTire;
                 }
             }
@@ -735,26 +735,26 @@ namespace ShopInspection.TireData
             for (int i = 0; i < size; i++)
             {
                 tempTire = allTires[i];
-                int iv2 = i + 1;
+                int position = i + 1;
 
                 if (tempTire.Seq == 1)
                 {
-                    int index = (int)Math.Ceiling((iv2) / 2d);
+                    int index = (int)Math.Ceiling(position / 2d);
                     sortedTires[index] = tempTire;
                 }
                 else if (tempTire.Seq == 2)
                 {
-                    int index = iv2 / 2 - 1;
+                    int index = position / 2 - 1;
                     sortedTires[index] = tempTire;
                 }
                 else if (tempTire.Seq == 3)
                 {
-                    int index = size - (int)Math.Ceiling((iv2) / 2d);
+                    int index = size - (int)Math.Ceiling(position / 2d);
                     sortedTires[index] = tempTire;
                 }
                 else if (tempTire.Seq == 4)
                 {
-                    int index = size - (iv2 / 2 - 1);
+                    int index = size - (position / 2 - 1);
                     sortedTires[index] = tempTire;
                 }
             }
@@ -762,11 +762,10 @@ namespace ShopInspection.TireData
         }
         void MoveSparesToBottom()
         {
-            Predicate<int> IsSpare = FindSpare;
             int foundIndex;
             if (CurrentInspection.Truck != null)
             {
-                foundIndex = CurrentInspection.Truck.Tires.ToList().FindIndex(t => IsSpare(CurrentInspection.Truck.Tires.Count(o => o.Axle == t.Axle)));
+                foundIndex = CurrentInspection.Truck.Tires.ToList().FindIndex(t => FindSpare(CurrentInspection.Truck.Tires.Count(o => o.Axle == t.Axle)));
                 if (foundIndex != -1 && foundIndex != CurrentInspection.Truck.Tires.Count - 1)
                 {
                     CurrentInspection.Truck.Tires.Move(foundIndex, CurrentInspection.Truck.Tires.Count - 1);
@@ -775,7 +774,7 @@ namespace ShopInspection.TireData
 
             foreach (Trailer trailer in viewModel.Trailers)
             {
-                foundIndex = trailer.Tires.ToList().FindIndex(t => IsSpare(trailer.Tires.Count(o => o.Axle == t.Axle)));
+                foundIndex = trailer.Tires.ToList().FindIndex(t => FindSpare(trailer.Tires.Count(o => o.Axle == t.Axle)));
                 if (foundIndex != -1 && foundIndex != trailer.Tires.Count - 1)
                 {
                     trailer.Tires.Move(foundIndex, trailer.Tires.Count - 1);
@@ -1026,7 +1025,7 @@ namespace ShopInspection.TireData
             leftPsiLabel.BindingContext = leftTire;
             AddAndSetGridRowCol(0, 0, leftPsiLabel, centerGrid);
 
-            Label psiLeftLabel = new Label
+            Label leftTreadLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Center,
@@ -1034,10 +1033,10 @@ namespace ShopInspection.TireData
                 Margin = new Thickness(8, 0, 0, 0)
             };
 
-            psiLeftLabel.SetBinding(Label.TextProperty, "treadDepth");
+            leftTreadLabel.SetBinding(Label.TextProperty, "treadDepth");
 
-            psiLeftLabel.BindingContext = leftTire;
-            AddAndSetGridRowCol(2, 0, psiLeftLabel, centerGrid);
+            leftTreadLabel.BindingContext = leftTire;
+            AddAndSetGridRowCol(2, 0, leftTreadLabel, centerGrid);
 
             TireImage axleImg = new TireImage
             {
@@ -1064,7 +1063,7 @@ namespace ShopInspection.TireData
             rightPsiLabel.BindingContext = rightTire;
             AddAndSetGridRowCol(0, 2, rightPsiLabel, centerGrid);
 
-            Label psiRightLabel = new Label
+            Label rightTreadLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
@@ -1072,10 +1071,10 @@ namespace ShopInspection.TireData
                 Margin = new Thickness(0, 0, 8, 0)
             };
 
-            psiRightLabel.SetBinding(Label.TextProperty, "treadDepth");
+            rightTreadLabel.SetBinding(Label.TextProperty, "treadDepth");
 
-            psiRightLabel.BindingContext = rightTire;
-            AddAndSetGridRowCol(2, 2, psiRightLabel, centerGrid);
+            rightTreadLabel.BindingContext = rightTire;
+            AddAndSetGridRowCol(2, 2, rightTreadLabel, centerGrid);
 
             TireImage rightTireImg = new TireImage
             {
@@ -1113,7 +1112,6 @@ namespace ShopInspection.TireData
             }
 
             GridLengthTypeConverter lengthConverter = new GridLengthTypeConverter();
-            lengthConverter.ConvertFromInvariantString("1*");
 
             Grid grid = new Grid
             {
@@ -1219,7 +1217,7 @@ namespace ShopInspection.TireData
             leftInPsi.BindingContext = leftTireIn;
             AddAndSetGridRowCol(0, 0, leftInPsi, centerGrid);
 
-            Label psiLeftLabelInner = new Label
+            Label leftTreadLabelIn = new Label
             {
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Center,
@@ -1227,10 +1225,10 @@ namespace ShopInspection.TireData
                 Margin = new Thickness(8, 0, 0, 0)
             };
 
-            psiLeftLabelInner.SetBinding(Label.TextProperty, "treadDepth");
+            leftTreadLabelIn.SetBinding(Label.TextProperty, "treadDepth");
 
-            psiLeftLabelInner.BindingContext = leftTireIn;
-            AddAndSetGridRowCol(2, 0, psiLeftLabelInner, centerGrid);
+            leftTreadLabelIn.BindingContext = leftTireIn;
+            AddAndSetGridRowCol(2, 0, leftTreadLabelIn, centerGrid);
 
             TireImage axleImg = new TireImage
             {
@@ -1255,7 +1253,7 @@ namespace ShopInspection.TireData
             rightInPsi.BindingContext = rightTireIn;
             AddAndSetGridRowCol(0, 2, rightInPsi, centerGrid);
 
-            Label psiRightLabelInner = new Label
+            Label rightTreadLabelIn = new Label
             {
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
@@ -1263,10 +1261,10 @@ namespace ShopInspection.TireData
                 Margin = new Thickness(0, 0, 8, 0)
             };
 
-            psiRightLabelInner.SetBinding(Label.TextProperty, "treadDepth");
+            rightTreadLabelIn.SetBinding(Label.TextProperty, "treadDepth");
 
-            psiRightLabelInner.BindingContext = rightTireIn;
-            AddAndSetGridRowCol(2, 2, psiRightLabelInner, centerGrid);
+            rightTreadLabelIn.BindingContext = rightTireIn;
+            AddAndSetGridRowCol(2, 2, rightTreadLabelIn, centerGrid);
 
             StackLayout rightStack = new StackLayout
             {
@@ -1409,7 +1407,7 @@ namespace ShopInspection.TireData
 
             AddAndSetGridRowCol(0, 1, spareImage, grid);
 
-            Label psiLeftLabel = new Label
+            Label treadLabel = new Label
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Start,
@@ -1417,13 +1415,13 @@ namespace ShopInspection.TireData
                 Margin = new Thickness(8, 0, 0, 0)
             };
 
-            psiLeftLabel.SetBinding(Label.TextProperty, "treadDepth");
+            treadLabel.SetBinding(Label.TextProperty, "treadDepth");
 
-            psiLeftLabel.BindingContext = tire;
-            AddAndSetGridRowCol(0, 2, psiLeftLabel, grid);
+            treadLabel.BindingContext = tire;
+            AddAndSetGridRowCol(0, 2, treadLabel, grid);
 
             leftPsiLabel.IsVisible = false;
-            psiLeftLabel.IsVisible = RecordingSpareData;
+            treadLabel.IsVisible = RecordingSpareData;
 
             return grid;
         }
