@@ -148,7 +148,7 @@ namespace ShopInspection.CustomViews
                     if (child is Image)
                     {
                         var childImage = child as Image;
-                        if ((childImage.Source).ToString() == this.GetDamageImage(side, quad).Source.ToString())
+                        if (childImage.Source.ToString() == this.GetDamageImage(side, quad).Source.ToString())
                         {
                             tempImage = childImage;
                         }

@@ -53,9 +53,9 @@ namespace ShopInspection.CustomViews
 
 		internal void ResetImagesSources()
 		{
-			foreach (var DI in Images)
+			foreach (var image in Images)
 			{
-				DI.Image = Xamarin.Forms.ImageSource.FromFile(DI.path);
+				image.Image = Xamarin.Forms.ImageSource.FromFile(image.path);
 			}
 		}
 

@@ -22,7 +22,7 @@ namespace ShopInspection.CustomViews
         {
             try
             {
-                ((SpareGrid.Parent as Xamarin.Forms.StackLayout)).Children.Remove(SpareGrid);
+                (SpareGrid.Parent as Xamarin.Forms.StackLayout).Children.Remove(SpareGrid);
                 Tires.Remove(ShopInspection.Globals.Functions.TireData.GetSpareTire(Tires));
                 return true;
             }

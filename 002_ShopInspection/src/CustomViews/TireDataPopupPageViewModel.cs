@@ -47,7 +47,7 @@ namespace ShopInspection.CustomViews
             get => _psi;
             set
             {
-                if (string.IsNullOrEmpty((value)))
+                if (string.IsNullOrEmpty(value))
                 {
                     if (tire.PsiEdited)
                     {
@@ -83,7 +83,7 @@ namespace ShopInspection.CustomViews
             get => _treadDepth;
             set
             {
-                if (string.IsNullOrEmpty((value)))
+                if (string.IsNullOrEmpty(value))
                 {
                     if (tire.StartedInput)
                     {

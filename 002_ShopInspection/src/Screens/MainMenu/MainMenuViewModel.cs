@@ -129,8 +129,8 @@ namespace ShopInspection.MainMenu
 
                 var parent = (NavigationPage)page.Parent;
                 Animation actionBarAnimation = new Animation();
-                var anm = new Animation(v => parent.BarBackgroundColor = Utils.ColorFromTo(Color.FromRgb(96, 88, 101), Color.FromRgb(176, 0, 34), v), 0, 1, Easing.CubicOut);
-                actionBarAnimation.Add(0, 1, anm);
+                var colorChange = new Animation(v => parent.BarBackgroundColor = Utils.ColorFromTo(Color.FromRgb(96, 88, 101), Color.FromRgb(176, 0, 34), v), 0, 1, Easing.CubicOut);
+                actionBarAnimation.Add(0, 1, colorChange);
                 actionBarAnimation.Commit(parent, "NavigationColorCHnage", length: 500);
                 page.Navigation.PopAsync();
             }
@@ -145,8 +145,8 @@ namespace ShopInspection.MainMenu
 
                 var parent = (NavigationPage)page.Parent;
                 Animation actionBarAnimation = new Animation();
-                var anm = new Animation(v => parent.BarBackgroundColor = Utils.ColorFromTo(Color.FromRgb(176, 0, 34), Color.FromRgb(96, 88, 101), v), 0, 1, Easing.CubicOut);
-                actionBarAnimation.Add(0, 1, anm);
+                var colorChange = new Animation(v => parent.BarBackgroundColor = Utils.ColorFromTo(Color.FromRgb(176, 0, 34), Color.FromRgb(96, 88, 101), v), 0, 1, Easing.CubicOut);
+                actionBarAnimation.Add(0, 1, colorChange);
                 actionBarAnimation.Commit(parent, "NavigationColorCHnage", length: 500);
 
                 TordeRa.Navigation.ChangePage(page ,new MainMenuPage(position, Inspections), false);
