@@ -308,16 +308,16 @@ namespace ShopInspection.Review
             psiLeftTop.BindingContext = leftTire;
             Functions.UI.AddAndSetGridRowCol(0, 0, psiLeftTop, centerGrid);
 
-            var psiLeftBottom = new Label
+            var treadLeftBottom = new Label
             {
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
                 TextColor = viewModel.TextColor,
                 Margin = new Thickness(8, 0, 8, 0)
             };
-            psiLeftBottom.SetBinding(Label.TextProperty, "treadDepth");
-            psiLeftBottom.BindingContext = leftTire;
-            Functions.UI.AddAndSetGridRowCol(2, 0, psiLeftBottom, centerGrid);
+            treadLeftBottom.SetBinding(Label.TextProperty, "treadDepth");
+            treadLeftBottom.BindingContext = leftTire;
+            Functions.UI.AddAndSetGridRowCol(2, 0, treadLeftBottom, centerGrid);
 
             var axle = new TireImage { Source = "Axle.png", HeightRequest = 15, ScaleX = 1.1191, Margin = new Thickness(0, 4, 0, 4), VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand };
             Grid.SetColumnSpan(axle, 3);
@@ -338,16 +338,16 @@ namespace ShopInspection.Review
             psiRightTop.BindingContext = rightTire;
             Functions.UI.AddAndSetGridRowCol(0, 4, psiRightTop, centerGrid);
 
-            var psiRightBottom = new Label
+            var treadRightBottom = new Label
             {
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Center,
                 TextColor = viewModel.TextColor,
                 Margin = new Thickness(8, 0, 8, 0)
             };
-            psiRightBottom.SetBinding(Label.TextProperty, "treadDepth");
-            psiRightBottom.BindingContext = rightTire;
-            Functions.UI.AddAndSetGridRowCol(2, 4, psiRightBottom, centerGrid);
+            treadRightBottom.SetBinding(Label.TextProperty, "treadDepth");
+            treadRightBottom.BindingContext = rightTire;
+            Functions.UI.AddAndSetGridRowCol(2, 4, treadRightBottom, centerGrid);
 
             return centerGrid;
         }
@@ -381,16 +381,16 @@ namespace ShopInspection.Review
             psiLoTop.BindingContext = leftTireOut;
             Functions.UI.AddAndSetGridRowCol(0, 0, psiLoTop, centerGrid);
 
-            var psiLoBottom = new Label
+            var treadLoBottom = new Label
             {
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
                 TextColor = viewModel.TextColor,
                 Margin = new Thickness(8, 0, 8, 0)
             };
-            psiLoBottom.SetBinding(Label.TextProperty, "treadDepth");
-            psiLoBottom.BindingContext = leftTireOut;
-            Functions.UI.AddAndSetGridRowCol(2, 0, psiLoBottom, centerGrid);
+            treadLoBottom.SetBinding(Label.TextProperty, "treadDepth");
+            treadLoBottom.BindingContext = leftTireOut;
+            Functions.UI.AddAndSetGridRowCol(2, 0, treadLoBottom, centerGrid);
 
             var tireLi = new Image { Source = "BoxTire.png", HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.FillAndExpand };
             Grid.SetRowSpan(tireLi, 3);
@@ -407,16 +407,16 @@ namespace ShopInspection.Review
             psiLiTop.BindingContext = leftTireIn;
             Functions.UI.AddAndSetGridRowCol(0, 1, psiLiTop, centerGrid);
 
-            var psiLiBottom = new Label
+            var treadLiBottom = new Label
             {
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Center,
                 TextColor = viewModel.TextColor,
                 Margin = new Thickness(8, 0, 8, 0)
             };
-            psiLiBottom.SetBinding(Label.TextProperty, "treadDepth");
-            psiLiBottom.BindingContext = leftTireIn;
-            Functions.UI.AddAndSetGridRowCol(2, 1, psiLiBottom, centerGrid);
+            treadLiBottom.SetBinding(Label.TextProperty, "treadDepth");
+            treadLiBottom.BindingContext = leftTireIn;
+            Functions.UI.AddAndSetGridRowCol(2, 1, treadLiBottom, centerGrid);
 
             var axle = new TireImage
             {
@@ -445,16 +445,16 @@ namespace ShopInspection.Review
             psiRiTop.BindingContext = rightTireIn;
             Functions.UI.AddAndSetGridRowCol(0, 3, psiRiTop, centerGrid);
 
-            var psiRiBottom = new Label
+            var treadRiBottom = new Label
             {
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
                 TextColor = viewModel.TextColor,
                 Margin = new Thickness(8, 0, 8, 0)
             };
-            psiRiBottom.SetBinding(Label.TextProperty, "treadDepth");
-            psiRiBottom.BindingContext = rightTireIn;
-            Functions.UI.AddAndSetGridRowCol(2, 3, psiRiBottom, centerGrid);
+            treadRiBottom.SetBinding(Label.TextProperty, "treadDepth");
+            treadRiBottom.BindingContext = rightTireIn;
+            Functions.UI.AddAndSetGridRowCol(2, 3, treadRiBottom, centerGrid);
 
             var tireRo = new Image { Source = "BoxTire.png", HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.FillAndExpand };
             Grid.SetRowSpan(tireRo, 3);
@@ -471,16 +471,16 @@ namespace ShopInspection.Review
             psiRoTop.BindingContext = rightTireOut;
             Functions.UI.AddAndSetGridRowCol(0, 4, psiRoTop, centerGrid);
 
-            var psiRoBottom = new Label
+            var treadRoBottom = new Label
             {
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.Center,
                 TextColor = viewModel.TextColor,
                 Margin = new Thickness(8, 0, 8, 0)
             };
-            psiRoBottom.SetBinding(Label.TextProperty, "treadDepth");
-            psiRoBottom.BindingContext = rightTireOut;
-            Functions.UI.AddAndSetGridRowCol(2, 4, psiRoBottom, centerGrid);
+            treadRoBottom.SetBinding(Label.TextProperty, "treadDepth");
+            treadRoBottom.BindingContext = rightTireOut;
+            Functions.UI.AddAndSetGridRowCol(2, 4, treadRoBottom, centerGrid);
 
             return centerGrid;
         }

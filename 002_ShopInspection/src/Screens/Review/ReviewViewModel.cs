@@ -184,7 +184,7 @@ namespace ShopInspection.Review
             }
             else if (AnyUnitChecked() && Constants.MANUAL_PRINTING_ENABLED)
             {
-                SubmitButtonText = $"Print and Submit";
+                SubmitButtonText = "Print and Submit";
             }
             else
             {

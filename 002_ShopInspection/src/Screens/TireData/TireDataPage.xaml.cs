@@ -197,16 +197,16 @@ namespace ShopInspection.TireData
         }
         TireImage FindTireImageByTire(Tire t)
         {
-            TireImage foundTire = null;
+            TireImage foundImage = null;
             foreach (TireImage image in TireImages)
             {
                 if (image.Tire == t)
                 {
-                    foundTire = image;
+                    foundImage = image;
                     break;
                 }
             }
-            return foundTire;
+            return foundImage;
         }
         public void CreateCards()
         {
